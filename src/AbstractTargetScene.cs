@@ -5,6 +5,9 @@ using UnityEngine;
 /// </summary>
 public abstract class AbstractTargetScene : MonoBehaviour
 {
+	/// <summary>
+	/// Receives the captured page texture for display in the scene.
+	/// </summary>
 	public abstract void SetMainTexture(Texture tex);
     public abstract void ClearMainTexture();
     public abstract void Begin();

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using Stores;
 
 /// <summary>
 /// Shows a scene's overlay and picks its narration clip by current language when tracking is found;

@@ -1,4 +1,3 @@
-using GardeLor.ARSDKMainDravaVan.lib;
 
 using System;
 using System.Collections;

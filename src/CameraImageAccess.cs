@@ -4,15 +4,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-using SimpleFrame;
-using SimpleFrame.Scene;
-using BaseApp;
-using BaseApp.BaseAssets;
 
 using DG.Tweening;
 
 using Vuforia;
-using TUIOsharp.Entities;
 using Image = Vuforia.Image;
 
 /// <summary>

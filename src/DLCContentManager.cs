@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using AssetBundles;
-using DowMLKit.SpeechProcessing;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +9,6 @@ using System.Text;
 using I2.Loc;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using SPSdk;
 
 
 /// <summary>

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using BestHTTP;
+using AssetBundles;
 
 public class ApplicationInfo
 {

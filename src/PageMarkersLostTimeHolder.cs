@@ -4,10 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-using SimpleFrame;
-using SimpleFrame.Scene;
-using BaseApp;
-using BaseApp.BaseAssets;
 
 using DG.Tweening;
 using Vuforia;

@@ -1,6 +1,5 @@
 using System.Collections;
 
-using GardeLor.ARSDKMainDravaVan.lib;
 
 using CrazyMinnow.SALSA;
 

@@ -6,7 +6,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using I2.Loc;
 using CrazyMinnow.SALSA;
-using TUIOsharp;
 
 public class ZooPandaController : BaseSceneController
 {

@@ -42,8 +42,21 @@ namespace GreenHills
 
         }
 
+        /// <summary>
+        /// Jumps with m_JumpPower when grounded; in the air (not in water) gravity is multiplied.
+        /// </summary>
         public void Move(Vector3 move, bool jump)
         {
+            CheckGroundStatus();
+            if (m_IsGrounded && jump)
+            {
+                m_Rigidbody.velocity = new Vector3(m_Rigidbody.velocity.x, m_JumpPower, m_Rigidbody.velocity.z);
+                m_IsGrounded = false;
+            }
+            else if (!m_IsGrounded && !m_IsInWater)
+            {
+                m_Rigidbody.AddForce(Physics.gravity * m_GravityMultiplier - Physics.gravity);
+            }
         }
 
         void CheckGroundStatus()

@@ -1,6 +1,5 @@
 using GreenHills;
 using UnityEngine;
-using UnityStandardAssets.Cameras;
 using UnityStandardAssets.CrossPlatformInput;
 using UnityStandardAssets.Utility;
 using Random = UnityEngine.Random;

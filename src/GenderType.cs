@@ -1,0 +1,5 @@
+public enum GenderType {
+	eUniversal,
+	eMale,
+	eFemale
+}

@@ -1,0 +1,17 @@
+// Stand-in for the AnimatedUVs script: scrolls its renderer's texture offset each frame.
+using UnityEngine;
+
+public class AnimatedUVs : MonoBehaviour
+{
+    public int materialIndex = 0;
+    public Vector2 uvAnimationRate = new Vector2(1.0f, 0.0f);
+    public string textureName = "_MainTex";
+    Vector2 uvOffset = Vector2.zero;
+
+    void LateUpdate()
+    {
+        uvOffset += uvAnimationRate * Time.deltaTime;
+        var r = GetComponent<Renderer>();
+        if (r && r.enabled) r.materials[materialIndex].SetTextureOffset(textureName, uvOffset);
+    }
+}
