@@ -225,7 +225,7 @@ namespace UnityEngine
         public bool isVisible { get { return on && gameObject.activeInHierarchy; } }
         Material[] mats = { new Material(Shader.Find("Standard")) };
         bool shared = true;
-        internal override void Copied() { }
+        internal override void Copied() { mats = (Material[])mats.Clone(); shared = true; }
         public Material sharedMaterial { get { return mats[0]; } set { mats[0] = value; } }
         public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
         public Material material

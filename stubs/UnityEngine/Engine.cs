@@ -39,6 +39,15 @@ namespace UnityEngine
             return m;
         }
 
+        /// <summary>An asset (prefab) outside the scene: it and its components stay asleep until instantiated.</summary>
+        public static GameObject Prefab(string name)
+        {
+            var go = new GameObject(name);
+            RemoveRoot(go);
+            go.activeState = false;
+            return go;
+        }
+
         /// <summary>Registers what a scene holds: the builder creates its objects when the scene loads.</summary>
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
         internal static bool HasScene(string name) { return scenes.ContainsKey(name); }

@@ -111,20 +111,23 @@ namespace UnityEngine
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : v;
-            if (v is Array a && !a.GetType().GetElementType().IsPrimitive)
+            if (v is Array a)
             {
                 var copy = (Array)a.Clone();
-                for (int i = 0; i < copy.Length; i++) copy.SetValue(RemapValue(copy.GetValue(i), map), i);
-                return copy;
-            }
-            if (v is IList l && v.GetType().IsGenericType)
-            {
-                var copy = (IList)Activator.CreateInstance(v.GetType());
-                foreach (var e in l) copy.Add(RemapValue(e, map));
+                if (!a.GetType().GetElementType().IsPrimitive)
+                    for (int i = 0; i < copy.Length; i++) copy.SetValue(RemapValue(copy.GetValue(i), map), i);
                 return copy;
             }
             var type = v.GetType();
-            if (type.IsClass && type.IsSerializable && !(v is string) && !(v is Delegate))
+            if (v is IList l && type.IsGenericType)
+            {
+                var copy = (IList)Activator.CreateInstance(type);
+                foreach (var e in l) copy.Add(RemapValue(e, map));
+                return copy;
+            }
+            bool system = type.Namespace != null && type.Namespace.StartsWith("System");
+            if (system && type.IsGenericType && (v is IDictionary || type.Name.StartsWith("HashSet"))) return Activator.CreateInstance(type, v);
+            if (type.IsClass && type.IsSerializable && !system && !(v is Delegate))
             {
                 if (map.TryGetValue(v, out var done)) return done;
                 var copy = CloneMethod.Invoke(v, null);
@@ -346,6 +349,7 @@ namespace UnityEngine
         internal virtual void Added() { ActiveChanged(); }
         internal void ActiveChanged()
         {
+            if (destroyed) return;
             bool on = isActiveAndEnabled && !destroyed;
             if (owner != null && owner.activeState && this is MonoBehaviour m0) m0.EnsureAwake();
             if (on == wasOn) return;

@@ -212,7 +212,7 @@ namespace UnityEngine
             var e = entries.FirstOrDefault(x => x.Length > 1 && x[1] == name && x[0] != "scene" && x[0] != "bundle");
             Object asset = null;
             if (e != null && e[0] == "clip") asset = AudioClip.Create(e[1], (int)(float.Parse(e[2], System.Globalization.CultureInfo.InvariantCulture) * 44100), 1, 44100, false);
-            else if (e != null && e[0] == "prefab") { var go = new GameObject(e[1]); Engine.RemoveRoot(go); asset = go; }
+            else if (e != null && e[0] == "prefab") asset = Engine.Prefab(e[1]);
             else if (name == "AssetBundleManifest" && entries.Any(x => x[0] == "bundle"))
                 asset = new AssetBundleManifest(entries.Where(x => x[0] == "bundle").ToDictionary(x => x[1], x => x.Length > 2 ? x[2] : ""));
             return asset != null && type.IsInstanceOfType(asset) ? asset : null;
