@@ -116,7 +116,7 @@ public static class Scenes
         books.menuEventSystem = events;
 
         var catalog = Panel("CatalogPanel", canvas);
-        catalog.gameObject.SetActive(true);
+        screens.initiallyOpen = catalog;
         books.catalogAnimator = catalog;
         var list = catalog.transform;
         books.frameImage = Add<Image>("Frame", list, false);

@@ -4,7 +4,15 @@ using UnityEngine;
 /// Keeps one menu panel open at a time: opening a panel closes the one that was open.
 /// </summary>
 public class ScreenManager : MonoBehaviour {
+	public Animator initiallyOpen;
+
 	private Animator openPanel;
+
+	void Start(){
+		if(initiallyOpen){
+			OpenPanel(initiallyOpen);
+		}
+	}
 
 	public void OpenPanel(Animator panel){
 		if(openPanel == panel){

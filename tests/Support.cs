@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using AssetBundles;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts the engine afresh, with its own saved data folder.</summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "cb-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected EngineTest()
+    {
+        Debug.Echo = false;
+        Application.persistentDataPath = dataPath;
+        Engine.Reset();
+        I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
+        InternetReachabilityVerifier.Instance.status = InternetReachabilityVerifier.Status.NetVerified;
+        Vuforia.TrackerManager.Instance.GetTracker<Vuforia.ObjectTracker>().Start();
+        FB.Logout();
+        foreach (var f in typeof(AssetBundleManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            if (f.GetValue(null) is System.Collections.IDictionary d) d.Clear();
+            else if (f.GetValue(null) is System.Collections.IList l) l.Clear();
+        AssetBundleManager.AssetBundleManifestObject = null;
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+    }
+
+    protected static void Click(string name) { Click(GameObject.Find(name)); }
+    protected static void Click(GameObject go) { go.GetComponent<Button>().OnPointerClick(new PointerEventData(null)); }
+    protected static bool Shown(string name) { return GameObject.Find(name) != null; }
+    protected static T Get<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
+    protected static AudioClip Clip(string name, float seconds = 2f) { return AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false); }
+
+    /// <summary>Runs frames until the condition holds (at most the given seconds of game time).</summary>
+    protected static void RunUntil(Func<bool> done, float seconds = 10f)
+    {
+        for (float t = 0; t < seconds && !done(); t += 1f / 30f) Engine.Step();
+        Assert.True(done(), "condition not reached in " + seconds + " s");
+    }
+
+    protected static void CallEvent(Component c, string method) { c.gameObject.SendMessage(method); }
+
+    protected static object Private(object target, string field)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (f != null) return f.GetValue(target);
+        }
+        throw new MissingFieldException(field);
+    }
+}
+
+/// <summary>
+/// Builds a page as its AR scene holds it: the scene's shared objects (ComponentGetter, sound,
+/// settings, help) and the page object with its controller, whose unset fields get the objects
+/// the scene would give them (a child object with the component, a clip, a material...).
+/// </summary>
+public static class PageScene
+{
+    public static ComponentGetter Shared()
+    {
+        var cam = Scenes.Add<Camera>("ARCamera");
+        cam.tag = "MainCamera";
+        Scenes.Add<CustomPlayerSettings>("PlayerSettings");
+        var help = Scenes.Add<HelpController>("HelpController");
+        help.helpObject = Scenes.Obj("Help");
+        help.firstStep = Scenes.Obj("HelpFirst", help.helpObject.transform);
+        help.secondStep = Scenes.Obj("HelpSecond", help.helpObject.transform);
+        var sound = Scenes.Obj("SoundController", null, false);
+        sound.AddComponent<AudioSource>();
+        sound.AddComponent<SoundController>().speechButton = Scenes.Obj("SpeechButton");
+        sound.SetActive(true);
+        var getter = Scenes.Obj("ComponentGetter", null, false).AddComponent<ComponentGetter>();
+        Fill(getter);
+        getter.ARCamera = cam.gameObject;
+        getter.gameObject.SetActive(true);
+        Scenes.Add<ARController>("ARController").trackingActivator = Scenes.Add<TrackingActivator>("Tracking");
+        return getter;
+    }
+
+    public static T Build<T>(Action<T> configure = null, params Type[] alsoOnObject) where T : MonoBehaviour
+    {
+        if (!ComponentGetter.Instance) Shared();
+        var go = Scenes.Obj(typeof(T).Name, null, false);
+        foreach (var t in alsoOnObject) go.AddComponent(t);
+        var page = go.AddComponent<T>();
+        Fill(page);
+        configure?.Invoke(page);
+        go.SetActive(true);
+        return page;
+    }
+
+    public static void Fill(object target)
+    {
+        var owner = (target as Component).transform;
+        for (var type = target.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+                var value = f.GetValue(target);
+                if (f.FieldType.IsArray && (value == null || ((Array)value).Length == 0))
+                {
+                    var et = f.FieldType.GetElementType();
+                    var arr = Array.CreateInstance(et, 2);
+                    for (int i = 0; i < 2; i++) arr.SetValue(Make(et, f.Name + i, owner), i);
+                    if (arr.GetValue(0) != null) f.SetValue(target, arr);
+                }
+                else if (value == null || (value is UnityEngine.Object o && !o))
+                {
+                    var made = Make(f.FieldType, f.Name, owner);
+                    if (made != null) f.SetValue(target, made);
+                }
+            }
+    }
+
+    static object Make(Type t, string name, Transform owner)
+    {
+        if (t == typeof(GameObject)) return Scenes.Obj(name, owner);
+        if (t == typeof(AudioClip)) return AudioClip.Create(name, 2000, 1, 1000, false);
+        if (t == typeof(Material)) return new Material(Shader.Find(name));
+        if (t == typeof(Texture) || t == typeof(Texture2D)) return new Texture2D(4, 4);
+        if (t == typeof(Sprite)) return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        if (t == typeof(Transform)) return Scenes.Obj(name, owner).transform;
+        if (t == typeof(RectTransform)) return Scenes.Obj(name, owner).AddComponent<RectTransform>();
+        if (t == typeof(Renderer)) return Scenes.Obj(name, owner).AddComponent<MeshRenderer>();
+        if (t == typeof(Collider)) return Scenes.Obj(name, owner).AddComponent<BoxCollider>();
+        if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.Namespace ?? "").StartsWith("UnityEngine"))
+            return Scenes.Obj(name, owner).AddComponent(t);
+        if (t == typeof(StringParametres)) return new StringParametres();
+        return null;
+    }
+}
