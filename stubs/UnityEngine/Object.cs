@@ -186,6 +186,7 @@ namespace UnityEngine
             if (now == activeState) return;
             activeState = now;
             foreach (var c in components.ToArray()) if (c is Behaviour b) b.ActiveChanged();
+            if (destroyed) return;
             foreach (var child in transform.children.ToArray()) if (child) child.gameObject.RefreshActive(created);
         }
 
