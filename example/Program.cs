@@ -94,7 +94,8 @@ public static class Program
     static void Print(Transform t, int depth)
     {
         var go = t.gameObject;
-        if (!go.activeInHierarchy || go.name.EndsWith("(Clone)")) return;
+        var canvas = go.GetComponent<Canvas>();
+        if (!go.activeInHierarchy || go.name.EndsWith("(Clone)") || (canvas && !canvas.enabled)) return;
         var text = go.GetComponent<Text>();
         var button = go.GetComponent<Button>();
         var renderer = go.GetComponent<Renderer>();

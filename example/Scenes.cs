@@ -282,6 +282,7 @@ public static class Scenes
         panda.starObj[0].AddComponent<Rigidbody>();
         panda.sparklesSys = Obj("Sparkles", pandaObject.transform).AddComponent<ParticleSystem>();
         var overlay = Obj("PandaButtons", marker.transform).AddComponent<RectTransform>();
+        overlay.gameObject.AddComponent<Canvas>();
         panda.UIObjectRect = overlay;
         panda.btnFive = Btn("HighFiveButton", overlay, panda.GoFive, false).gameObject;
         Btn("AgainButton", overlay, panda.GoAgain);

@@ -232,6 +232,17 @@ public class PandaRussiaController : BaseSceneController
     {
         base.Update();
 
+        // When the about clip ends on its own, the scene resets. A clip that is paused also reads
+        // as not playing, but tracking loss has disabled Update only if the base class does so.
+        if (goAbout)
+        {
+            if (!audioSourceForPandaVoice.isPlaying && audioSourceForPandaVoice.clip == audioAbout)
+            {
+                goAbout = false;
+                GoAgain();
+            }
+        }
+
         // Once a clip has ended it is cleared, so re-tracking does not replay a finished line.
         if (salsaComponent.audioSrc && !salsaComponent.audioSrc.isPlaying)
         {
@@ -249,17 +260,6 @@ public class PandaRussiaController : BaseSceneController
         if (playSound && playDay)
         {
             StartCoroutine(PlayDay());
-        }
-
-        // When the about clip ends on its own, the scene resets. A clip that is paused also reads
-        // as not playing, but tracking loss has disabled Update only if the base class does so.
-        if (goAbout)
-        {
-            if (!audioSourceForPandaVoice.isPlaying && audioSourceForPandaVoice.clip == audioAbout)
-            {
-                goAbout = false;
-                GoAgain();
-            }
         }
     }
 

@@ -314,6 +314,17 @@ public class SantaPandaController : BaseSceneController
     {
         base.Update();
 
+        // When the "about" clip ends naturally, the scene resets. The clip check keeps the reset
+        // from firing after another line has replaced the clip.
+        if (goAbout)
+        {
+            if (!audioSourceForPandaVoice.isPlaying && audioSourceForPandaVoice.clip == audioAbout)
+            {
+                goAbout = false;
+                GoAgain();
+            }
+        }
+
         // Clearing a finished clip matters because OnTrackingFoundAction replays any non-null
         // clip, which would repeat the last line when tracking returns.
         if (salsaComponent.audioSrc && !salsaComponent.audioSrc.isPlaying)
@@ -336,17 +347,6 @@ public class SantaPandaController : BaseSceneController
             if (playDay)
             {
                 StartCoroutine(PlayDay());
-            }
-        }
-
-        // When the "about" clip ends naturally, the scene resets. The clip check keeps the reset
-        // from firing after another line has replaced the clip.
-        if (goAbout)
-        {
-            if (!audioSourceForPandaVoice.isPlaying && audioSourceForPandaVoice.clip == audioAbout)
-            {
-                goAbout = false;
-                GoAgain();
             }
         }
     }

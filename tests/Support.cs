@@ -49,7 +49,14 @@ public abstract class EngineTest : IDisposable
         Assert.True(done(), "condition not reached in " + seconds + " s");
     }
 
-    protected static void CallEvent(Component c, string method) { c.gameObject.SendMessage(method); }
+    /// <summary>The camera sees or loses the page, and a frame runs.</summary>
+    protected static void See(bool seen)
+    {
+        UnityEngine.Object.FindObjectOfType<Vuforia.TrackableBehaviour>().SetSeen(seen);
+        Engine.Step();
+    }
+
+    protected static void SpeechBundle(params string[] clips) { PageScene.SpeechBundle(clips); }
 
     protected static object Private(object target, string field)
     {
@@ -69,8 +76,31 @@ public abstract class EngineTest : IDisposable
 /// </summary>
 public static class PageScene
 {
+    /// <summary>
+    /// The book's speech bundles (.en and .ru) in memory, as DLCInitialization leaves them: each
+    /// clip "name" is "name_en" in the English pack and "name" in the Russian one.
+    /// </summary>
+    public static void SpeechBundle(params string[] clips)
+    {
+        var dlc = Scenes.Obj("DLC", null, false);
+        var init = dlc.AddComponent<DLCInitialization>();
+        init.enabled = false;
+        init.bundlesVersionController = new BundlesVersions { bundlesInfo = new[] {
+            new BundleInfo { bundleName = "book_speech.en", currentVersion = 1 }, new BundleInfo { bundleName = "book_speech.ru", currentVersion = 1 } } };
+        dlc.AddComponent<DLCContentManager>();
+        dlc.AddComponent<DLCLanguageAnalog>().DLCLanguageAnalogs = new LanguageAnalog[0];
+        dlc.SetActive(true);
+        DLCContentManager.Instance.CurrentBundlesToLoad = new BundlesToLoadParametres { prefabsBundleName = "book", speechBundleName = "book_speech", isSpeechDifferentBundle = true };
+        foreach (var lang in new[] { "en", "ru" })
+        {
+            var text = "AssetBundle\n" + string.Join("\n", clips.Select(c => "clip " + c + (lang == "ru" ? "" : "_en") + " 2"));
+            AssetBundleManager.AddBundleToLoaded("book_speech." + lang, new LoadedAssetBundle(AssetBundle.LoadFromMemory(System.Text.Encoding.UTF8.GetBytes(text))));
+        }
+    }
+
     public static ComponentGetter Shared()
     {
+        if (!DLCContentManager.Instance) SpeechBundle();
         var cam = Scenes.Add<Camera>("ARCamera");
         cam.tag = "MainCamera";
         Scenes.Add<CustomPlayerSettings>("PlayerSettings");
@@ -90,10 +120,14 @@ public static class PageScene
         return getter;
     }
 
+    /// <summary>The page under its printed-page marker, whose handler (TargetBehaviour) joins them.</summary>
     public static T Build<T>(Action<T> configure = null, params Type[] alsoOnObject) where T : MonoBehaviour
     {
         if (!ComponentGetter.Instance) Shared();
-        var go = Scenes.Obj(typeof(T).Name, null, false);
+        var marker = Scenes.Obj("Page");
+        marker.AddComponent<Vuforia.ImageTargetBehaviour>();
+        marker.AddComponent<TargetBehaviour>();
+        var go = Scenes.Obj(typeof(T).Name, marker.transform, false);
         foreach (var t in alsoOnObject) go.AddComponent(t);
         var page = go.AddComponent<T>();
         Fill(page);

@@ -52,14 +52,16 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type)
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)FindObjectsOfType(typeof(T), includeInactive).FirstOrDefault(); }
+        public static Object[] FindObjectsOfType(Type type) { return FindObjectsOfType(type, false); }
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
         {
             var list = new List<Object>();
             foreach (var go in Engine.AllObjects())
             {
-                if (!go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy && !includeInactive) continue;
                 if (type.IsInstanceOfType(go)) list.Add(go);
-                foreach (var c in go.components) if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) list.Add(c);
+                foreach (var c in go.components) if (type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) list.Add(c);
             }
             return list.ToArray();
         }

@@ -63,7 +63,9 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public Material material;
+        Material mat;
+        /// <summary>The graphic's own material, or a default one.</summary>
+        public Material material { get { return mat ?? (mat = new Material(Shader.Find("UI/Default"))); } set { mat = value; } }
         public bool raycastTarget = true;
         public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
