@@ -49,6 +49,9 @@ public abstract class EngineTest : IDisposable
         Assert.True(done(), "condition not reached in " + seconds + " s");
     }
 
+    /// <summary>An animation event: the animator calls the method by name.</summary>
+    protected static void CallEvent(Component c, string method) { c.gameObject.SendMessage(method); }
+
     /// <summary>The camera sees or loses the page, and a frame runs.</summary>
     protected static void See(bool seen)
     {

@@ -458,8 +458,9 @@ namespace UnityEngine
                 if (t1 > t2) { var t = t1; t1 = t2; t2 = t; }
                 tmin = Mathf.Max(tmin, t1); tmax = Mathf.Min(tmax, t2);
             }
-            distance = tmin < 0 ? tmax : tmin;
-            return tmax >= tmin && tmax >= 0;
+            // A ray that starts inside the box does not hit it, as in Unity.
+            distance = tmin;
+            return tmax >= tmin && tmin >= 0;
         }
     }
 
