@@ -52,6 +52,20 @@ public abstract class EngineTest : IDisposable
     /// <summary>An animation event: the animator calls the method by name.</summary>
     protected static void CallEvent(Component c, string method) { c.gameObject.SendMessage(method); }
 
+    protected static bool ThemePlays { get { return ComponentGetter.Instance.bookMainThemeSource.isPlaying; } }
+
+    /// <summary>A physics contact: the object touches a collider of the given name.</summary>
+    protected static void Touch(Component c, string colliderName, bool trigger = true)
+    {
+        var other = Scenes.Obj(colliderName);
+        other.AddComponent<BoxCollider>();
+        Engine.Contact(c.gameObject, other, trigger);
+    }
+
+    /// <summary>Each object gets the texture scroller that the scene gives it.</summary>
+    protected static void Scrolling(GameObject[] objects) { foreach (var o in objects) o.AddComponent<MeshRenderer>().gameObject.AddComponent<AnimatedUVs>().enabled = false; }
+    protected static bool Scrolls(GameObject[] objects) { return objects.All(o => o.GetComponent<AnimatedUVs>().enabled); }
+
     /// <summary>The camera sees or loses the page, and a frame runs.</summary>
     protected static void See(bool seen)
     {
@@ -118,6 +132,8 @@ public static class PageScene
         var getter = Scenes.Obj("ComponentGetter", null, false).AddComponent<ComponentGetter>();
         Fill(getter);
         getter.ARCamera = cam.gameObject;
+        getter.bookMainThemeSource.clip = AudioClip.Create("theme", 60000, 1, 1000, false);
+        getter.newyearSource.clip = AudioClip.Create("newYear", 60000, 1, 1000, false);
         getter.gameObject.SetActive(true);
         Scenes.Add<ARController>("ARController").trackingActivator = Scenes.Add<TrackingActivator>("Tracking");
         return getter;
@@ -139,7 +155,9 @@ public static class PageScene
         return page;
     }
 
-    public static void Fill(object target)
+    public static void Fill(object target) { Fill(target, 0); }
+
+    static void Fill(object target, int depth)
     {
         var owner = (target as Component).transform;
         for (var type = target.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
@@ -151,18 +169,18 @@ public static class PageScene
                 {
                     var et = f.FieldType.GetElementType();
                     var arr = Array.CreateInstance(et, 2);
-                    for (int i = 0; i < 2; i++) arr.SetValue(Make(et, f.Name + i, owner), i);
+                    for (int i = 0; i < 2; i++) arr.SetValue(Make(et, f.Name + i, owner, depth), i);
                     if (arr.GetValue(0) != null) f.SetValue(target, arr);
                 }
                 else if (value == null || (value is UnityEngine.Object o && !o))
                 {
-                    var made = Make(f.FieldType, f.Name, owner);
+                    var made = Make(f.FieldType, f.Name, owner, depth);
                     if (made != null) f.SetValue(target, made);
                 }
             }
     }
 
-    static object Make(Type t, string name, Transform owner)
+    static object Make(Type t, string name, Transform owner, int depth)
     {
         if (t == typeof(GameObject)) return Scenes.Obj(name, owner);
         if (t == typeof(AudioClip)) return AudioClip.Create(name, 2000, 1, 1000, false);
@@ -173,9 +191,17 @@ public static class PageScene
         if (t == typeof(RectTransform)) return Scenes.Obj(name, owner).AddComponent<RectTransform>();
         if (t == typeof(Renderer)) return Scenes.Obj(name, owner).AddComponent<MeshRenderer>();
         if (t == typeof(Collider)) return Scenes.Obj(name, owner).AddComponent<BoxCollider>();
-        if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.Namespace ?? "").StartsWith("UnityEngine"))
+        if (t == typeof(AudioSource)) { var a = Scenes.Obj(name, owner).AddComponent<AudioSource>(); a.playOnAwake = false; return a; }
+        if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly == typeof(GameObject).Assembly)
             return Scenes.Obj(name, owner).AddComponent(t);
         if (t == typeof(StringParametres)) return new StringParametres();
+        // The project's own components on their own objects, filled in turn.
+        if (typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && depth < 1 && t.Assembly == typeof(BaseSceneController).Assembly)
+        {
+            var c = Scenes.Obj(name, owner).AddComponent(t);
+            Fill(c, depth + 1);
+            return c;
+        }
         return null;
     }
 }
