@@ -196,7 +196,7 @@ public static class PageScene
             return Scenes.Obj(name, owner).AddComponent(t);
         if (t == typeof(StringParametres)) return new StringParametres();
         // The project's own components on their own objects, filled in turn.
-        if (typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && depth < 1 && t.Assembly == typeof(BaseSceneController).Assembly)
+        if (typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && depth < 1 && !typeof(BaseSceneController).IsAssignableFrom(t) && t.Assembly == typeof(BaseSceneController).Assembly)
         {
             var c = Scenes.Obj(name, owner).AddComponent(t);
             Fill(c, depth + 1);
