@@ -78,7 +78,8 @@ namespace UnityEngine
         float startedAt = -1;
         public string playing;
         public bool isPlaying { get { return startedAt >= 0 && Time.time - startedAt < clipLength; } }
-        public bool Play() { return Play("default"); }
+        /// <summary>Plays the default clip: the one played last.</summary>
+        public bool Play() { return Play(playing ?? "default"); }
         public bool Play(string name) { playing = name; startedAt = Time.time; return true; }
         public void Stop() { startedAt = -1; }
         public void Stop(string name) { if (playing == name) Stop(); }
