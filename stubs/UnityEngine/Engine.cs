@@ -93,6 +93,8 @@ namespace UnityEngine
                 mb.routines.RemoveAll(c => c.done);
             });
             ForEachLive(mb => mb.Call("LateUpdate"));
+            // The animators' IK pass.
+            ForEachLive(mb => { var a = mb.GetComponent<Animator>(); if (a && a.enabled && !mb.Call("OnAnimatorIK", 0)) mb.Call("OnAnimatorIK"); });
             ForEachLive(mb => mb.Call("OnGUI"));
             foreach (var mb in live.ToArray())
             {
