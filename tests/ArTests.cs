@@ -220,6 +220,7 @@ public class ArTests : EngineTest
         PageScene.Shared();
         var holder = Scenes.Add<PageMarkersLostTimeHolder>("Pages");
         var first = Scenes.Add<TargetBehaviour>("FirstMarker", holder.transform);
+        var page = first.gameObject.AddComponent<ImageTargetBehaviour>();
         var second = Scenes.Add<TargetBehaviour>("SecondMarker", holder.transform);
         Engine.Step();
         holder.foundedMarker = first;
@@ -231,8 +232,13 @@ public class ArTests : EngineTest
         var tracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
         ARController.Instance.EnableTracking(false);
         Assert.False(tracker.IsActive);
+        holder.foundedMarker = null;
+        page.SetSeen(true);
+        Assert.False(holder.isPageNowFound);
         ARController.Instance.EnableTracking(true);
         Assert.True(tracker.IsActive);
+        page.SetSeen(true);
+        Assert.True(holder.isPageNowFound && holder.foundedMarker == first);
         ARController.Instance.EnableVRMode(true);
         Assert.False(tracker.IsActive || ComponentGetter.Instance.ARCamera.GetComponent<Camera>().enabled);
         ARController.Instance.EnableVRMode(false);

@@ -129,7 +129,9 @@ namespace UnityEngine
             }
             bool system = type.Namespace != null && type.Namespace.StartsWith("System");
             if (system && type.IsGenericType && (v is IDictionary || type.Name.StartsWith("HashSet"))) return Activator.CreateInstance(type, v);
-            if (type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0 && !system && !(v is Delegate))
+#pragma warning disable SYSLIB0050 // Unity copies [Serializable] classes, so that flag is what counts here.
+            if (type.IsClass && type.IsSerializable && !system && !(v is Delegate))
+#pragma warning restore SYSLIB0050
             {
                 if (map.TryGetValue(v, out var done)) return done;
                 var copy = CloneMethod.Invoke(v, null);
