@@ -23,7 +23,6 @@ namespace UnityStandardAssets.Utility
     public class LerpControlledBob
     {
         public float BobDuration = 0.2f, BobAmount = 0.1f;
-        public float Offset() { return 0f; }
     }
 }
 

@@ -32,8 +32,6 @@ namespace UnityEngine
         public readonly Dictionary<string, float> StateLengths = new Dictionary<string, float>();
         readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
         public float speed = 1f;
-        public bool applyRootMotion;
-        public RuntimeAnimatorController runtimeAnimatorController;
         public bool isInitialized { get { return isActiveAndEnabled; } }
         internal override void Copied() { base.Copied(); }
 
@@ -47,8 +45,6 @@ namespace UnityEngine
         public void SetFloat(string name, float v) { parameters[name] = v; }
         public void SetFloat(string name, float v, float damp, float dt) { parameters[name] = v; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0f; }
-        public void SetInteger(string name, int v) { parameters[name] = v; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }
         public void Play(string state) { Play(state, -1, 0f); }
         public void Play(string state, int layer) { Play(state, layer, 0f); }
         public void Play(string state, int layer, float normalizedTime)
@@ -68,7 +64,6 @@ namespace UnityEngine
         public void SetIKRotation(AvatarIKGoal g, Quaternion r) { var v = Get(g); v.rot = r; ik[g] = v; }
         public void SetIKRotationWeight(AvatarIKGoal g, float w) { var v = Get(g); v.rotWeight = w; ik[g] = v; }
         (Vector3 pos, float posWeight, Quaternion rot, float rotWeight) Get(AvatarIKGoal g) { return ik.TryGetValue(g, out var v) ? v : (Vector3.zero, 0f, Quaternion.identity, 0f); }
-        public void Rebind() { }
     }
 
     /// <summary>Legacy animation: one clip played at a time, for its length.</summary>
@@ -125,7 +120,6 @@ namespace UnityEngine
         }
         public void Play() { if (!isActiveAndEnabled) return; playing = clip; paused = false; pos = 0; Engine.FrameEnded -= Tick; Engine.FrameEnded += Tick; }
         public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); }
         public void PlayOneShot(AudioClip c) { OneShots.Add(c); }
         public void PlayOneShot(AudioClip c, float vol) { OneShots.Add(c); }
         public void Pause() { paused = true; }
@@ -136,7 +130,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isStopped { get { return !isPlaying; } }
         public int maxParticles = 1000;
         public int particleCount { get; private set; }
         public bool playOnAwake = true;
@@ -160,13 +153,11 @@ namespace UnityEngine
         }
         public void Pause() { isPlaying = false; }
         public void Clear() { particleCount = 0; }
-        public void Simulate(float t) { }
         public void Emit(int count) { particleCount = Mathf.Min(maxParticles, particleCount + count); }
         public struct EmissionModule
         {
             internal ParticleSystem owner;
             public bool enabled { get { return owner.emissionOn; } set { owner.emissionOn = value; } }
-            public float rateOverTime { get; set; }
         }
         public struct MainModule
         {
@@ -189,7 +180,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { RawName = name }; }
-        public static int PropertyToID(string name) { return Animator.StringToHash(name); }
     }
 
     public class Material : Object
@@ -200,9 +190,6 @@ namespace UnityEngine
         public Material(Material m) { shader = m.shader; RawName = m.RawName; props = new Dictionary<string, object>(m.props); }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return props.TryGetValue("_MainTex_ST", out var v) ? (Vector2)v : Vector2.one; } set { props["_MainTex_ST"] = value; } }
-        public int renderQueue;
         public void SetFloat(string n, float v) { props[n] = v; }
         public float GetFloat(string n) { return props.TryGetValue(n, out var v) ? (float)v : 0f; }
         public void SetInt(string n, int v) { props[n] = (float)v; }
@@ -216,7 +203,6 @@ namespace UnityEngine
         public Texture GetTexture(string n) { return props.TryGetValue(n, out var v) ? (Texture)v : null; }
         public void SetTextureOffset(string n, Vector2 o) { props[n + "_Offset"] = o; }
         public Vector2 GetTextureOffset(string n) { return props.TryGetValue(n + "_Offset", out var v) ? (Vector2)v : Vector2.zero; }
-        public bool HasProperty(string n) { return true; }
     }
 
     public class Renderer : Component
@@ -228,7 +214,6 @@ namespace UnityEngine
         bool shared = true;
         internal override void Copied() { mats = (Material[])mats.Clone(); shared = true; }
         public Material sharedMaterial { get { return mats[0]; } set { mats[0] = value; } }
-        public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
         public Material material
         {
             get { Own(); return mats[0]; }
@@ -244,7 +229,6 @@ namespace UnityEngine
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
-    public class LineRenderer : Renderer { }
     public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; public bool flipX, flipY; }
 
     public struct CombineInstance { public Mesh mesh; public Matrix4x4 transform; public int subMeshIndex; }
@@ -269,8 +253,6 @@ namespace UnityEngine
             }
             vertices = v.ToArray(); triangles = tr.ToArray(); uv = u.ToArray();
         }
-        public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
         public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; }
     }
     public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
@@ -309,7 +291,6 @@ namespace UnityEngine
         public RigidbodyConstraints constraints;
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public bool sleeping { get; private set; }
         public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
         public void AddForce(Vector3 f, ForceMode mode)
         {
@@ -322,12 +303,6 @@ namespace UnityEngine
             }
         }
         public void AddForceAtPosition(Vector3 f, Vector3 p, ForceMode mode = ForceMode.Force) { AddForce(f, mode); }
-        public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) { AddForce(rotation * f, mode); }
-        public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force) { angularVelocity += t; }
-        public void MovePosition(Vector3 p) { position = p; }
-        public void MoveRotation(Quaternion r) { rotation = r; }
-        public void Sleep() { sleeping = true; velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { sleeping = false; }
     }
 
     public struct RaycastHit

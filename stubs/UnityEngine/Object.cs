@@ -17,7 +17,6 @@ namespace UnityEngine
         internal int id = nextId++;
         internal bool destroyed;
         string objName;
-        public HideFlags hideFlags;
 
         public virtual string name { get { Check(); return objName; } set { Check(); objName = value; } }
         internal string RawName { get { return objName; } set { objName = value; } }
@@ -144,7 +143,6 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
     public class GameObject : Object
     {
@@ -171,7 +169,6 @@ namespace UnityEngine
         public Transform transform { get { Check(); return (Transform)components[0]; } }
         public bool activeSelf { get { Check(); return selfActive; } }
         public bool activeInHierarchy { get { Check(); return activeState; } }
-        public bool isStatic;
         public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }
 
         public void SetActive(bool value)
@@ -248,18 +245,12 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb) found |= mb.CallByName(method, value);
             if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
         }
-        public void BroadcastMessage(string method, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var mb in GetComponentsInChildren<MonoBehaviour>()) mb.CallByName(method, null);
-        }
 
         public static GameObject Find(string name)
         {
             return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.RawName == name);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
 
         internal override void DestroyNow()
         {
@@ -381,7 +372,6 @@ namespace UnityEngine
         internal bool awoken, started;
         internal readonly List<Coroutine> routines = new List<Coroutine>();
         internal readonly List<(string method, float at, float repeat)> invokes = new List<(string, float, float)>();
-        public bool useGUILayout = true;
 
         internal override void Copied() { base.Copied(); awoken = started = false; SetField("routines", new List<Coroutine>()); SetField("invokes", new List<(string, float, float)>()); }
         void SetField(string n, object v) { typeof(MonoBehaviour).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, v); }
@@ -445,12 +435,10 @@ namespace UnityEngine
         void Stop(Coroutine c) { c.done = true; routines.Remove(c); }
 
         public void Invoke(string methodName, float time) { invokes.Add((methodName, Time.time + time, -1f)); Engine.Track(this); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add((methodName, Time.time + time, repeatRate)); Engine.Track(this); }
         public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
         public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
         public bool IsInvoking() { return invokes.Count > 0; }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -13,14 +13,11 @@ namespace UnityEngine
     public enum RenderTextureReadWrite { Default, Linear, sRGB }
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public static class Screen
     {
         public static int width = 1920, height = 1080;
         public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-        public static float dpi = 160;
-        public static int sleepTimeout;
         internal static void Reset() { width = 1920; height = 1080; orientation = ScreenOrientation.LandscapeLeft; }
     }
 
@@ -46,10 +43,6 @@ namespace UnityEngine
         public bool Resize(int w, int h) { return Resize(w, h, format, false); }
         public bool Resize(int w, int h, TextureFormat f, bool mip) { width = w; height = h; format = f; pixels = new Color32[w * h]; return true; }
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public Color[] GetPixels() { return Array.ConvertAll(pixels, p => (Color)p); }
-        public void SetPixels32(Color32[] p) { Array.Copy(p, pixels, Math.Min(p.Length, pixels.Length)); }
-        public void SetPixels(Color[] p) { for (int i = 0; i < Math.Min(p.Length, pixels.Length); i++) pixels[i] = p[i]; }
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
@@ -67,7 +60,6 @@ namespace UnityEngine
                     SetPixel(destX + x, destY + y, c);
                 }
         }
-        public bool LoadImage(byte[] data) { return false; }
         public byte[] EncodeToPNG()
         {
             using (var ms = new MemoryStream())
@@ -113,7 +105,6 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
         public bool Create() { return true; }
         public void Release() { }
-        public bool IsCreated() { return true; }
         public static RenderTexture GetTemporary(int w, int h) { return new RenderTexture(w, h, 0); }
         public static RenderTexture GetTemporary(int w, int h, int depth) { return new RenderTexture(w, h, depth); }
         public static RenderTexture GetTemporary(int w, int h, int depth, RenderTextureFormat f) { return new RenderTexture(w, h, depth, f); }
@@ -145,13 +136,10 @@ namespace UnityEngine
         float aspectValue = -1;
         public bool orthographic;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public RenderTexture targetTexture;
-        public int cullingMask = -1;
         public Rect rect = new Rect(0, 0, 1, 1);
         public int RenderCount { get; private set; }
         public float aspect { get { return aspectValue > 0 ? aspectValue : (float)pixelWidth / pixelHeight; } set { aspectValue = value; } }
-        public void ResetAspect() { aspectValue = -1; }
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
         Matrix4x4? customProjection;
@@ -165,13 +153,11 @@ namespace UnityEngine
             }
             set { customProjection = value; }
         }
-        public void ResetProjectionMatrix() { customProjection = null; }
         /// <summary>View space is right-handed with the camera looking down -z, as in Unity.</summary>
         public Matrix4x4 worldToCameraMatrix
         {
             get { return Matrix4x4.Scale(new Vector3(1, 1, -1)) * transform.worldToLocalMatrix; }
         }
-        public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
@@ -180,17 +166,6 @@ namespace UnityEngine
             return new Vector3((c.x / c.w + 1) / 2, (c.y / c.w + 1) / 2, -v.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 p) { var v = WorldToViewportPoint(p); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
-        public Vector3 ViewportToWorldPoint(Vector3 p)
-        {
-            var inv = (projectionMatrix * worldToCameraMatrix).inverse;
-            var near = inv.MultiplyPoint(new Vector3(p.x * 2 - 1, p.y * 2 - 1, -1));
-            var far = inv.MultiplyPoint(new Vector3(p.x * 2 - 1, p.y * 2 - 1, 1));
-            var dir = (far - near).normalized;
-            var forward = transform.forward;
-            float along = Vector3.Dot(dir, forward);
-            var origin = orthographic ? near - forward * nearClipPlane : transform.position;
-            return origin + dir * (p.z / (orthographic ? 1 : along));
-        }
         public Ray ViewportPointToRay(Vector3 p)
         {
             var inv = (projectionMatrix * worldToCameraMatrix).inverse;

@@ -13,7 +13,6 @@ using System.Text.Json.Serialization;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -22,14 +21,10 @@ namespace UnityEngine
             ?? Path.Combine(Path.GetTempPath(), "colouring-books-data");
         public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static RuntimePlatform platform = RuntimePlatform.Android;
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string version = "1.0";
-        public static int targetFrameRate = -1;
-        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void OpenURL(string url) { Engine.OpenedURLs.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() { Engine.QuitRequested = true; }
         public static AsyncOperation LoadLevelAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name); }
-        public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
     }
 
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323 }
@@ -42,11 +37,6 @@ namespace UnityEngine
         public static Vector3 mousePosition;
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k) && Time.frameCount == pressFrame; }
         public static bool GetKey(KeyCode k) { return held.Contains(k) || GetKeyDown(k); }
-        public static bool GetKeyUp(KeyCode k) { return false; }
-        public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButtonUp(int b) { return false; }
-        public static int touchCount { get { return 0; } }
         /// <summary>Host: the key is down during the next frame.</summary>
         public static void Press(KeyCode k) { if (pressFrame != Time.frameCount + 1) down.Clear(); down.Add(k); pressFrame = Time.frameCount + 1; }
         /// <summary>Host: a tap (left mouse button) at a screen point during the next frame.</summary>
@@ -93,7 +83,6 @@ namespace UnityEngine
             try { return JsonSerializer.Deserialize<T>(json, options); }
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message); }
         }
-        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
     }
 
     /// <summary>Kept in persistentDataPath/PlayerPrefs.json, written on each change.</summary>
@@ -136,7 +125,6 @@ namespace UnityEngine
         public static int GetInt(string key, int def) { return Values.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out var i) ? i : def; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     public static class Debug
@@ -146,12 +134,10 @@ namespace UnityEngine
         public static readonly List<string> Errors = new List<string>();
         public static void Log(object message) { if (Echo) Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { if (Echo) Console.WriteLine("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Errors.Add(message + ""); if (Echo) Console.Error.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception e) { LogError(e.ToString()); }
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
         public static void DrawRay(Vector3 a, Vector3 d) { }
@@ -188,7 +174,6 @@ namespace UnityEngine
     {
         static readonly List<AssetBundle> loaded = new List<AssetBundle>();
         internal readonly List<string[]> entries = new List<string[]>();
-        public bool isStreamedSceneAssetBundle { get { return entries.Any(e => e[0] == "scene"); } }
 
         public static AssetBundle LoadFromMemory(byte[] data)
         {
@@ -199,11 +184,8 @@ namespace UnityEngine
             loaded.Add(b);
             return b;
         }
-        public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null; }
         internal static void UnloadAll() { loaded.Clear(); }
 
-        public string[] GetAllScenePaths() { return entries.Where(e => e[0] == "scene").Select(e => e[1]).ToArray(); }
-        public string[] GetAllAssetNames() { return entries.Where(e => e[0] != "scene").Select(e => e[1]).ToArray(); }
         public bool Contains(string name) { return entries.Any(e => e[1] == name); }
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
@@ -226,7 +208,6 @@ namespace UnityEngine
     {
         readonly string value;
         public Hash128(string v) { value = v; }
-        public bool isValid { get { return !string.IsNullOrEmpty(value); } }
         public override string ToString() { return value ?? ""; }
         public static Hash128 Parse(string v) { return new Hash128(v); }
     }
@@ -234,9 +215,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, string> hashes;
         internal AssetBundleManifest(Dictionary<string, string> hashes) { this.hashes = hashes; RawName = "AssetBundleManifest"; }
-        public string[] GetAllAssetBundles() { return hashes.Keys.ToArray(); }
         public Hash128 GetAssetBundleHash(string name) { return new Hash128(hashes.TryGetValue(name, out var h) ? h : null); }
-        public string[] GetAllDependencies(string name) { return new string[0]; }
     }
 
     /// <summary>Answers only android.os.StatFs(path): block size and available blocks of the real disk.</summary>
@@ -265,7 +244,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get { return 0; } }
         public bool isLoaded { get { return true; } }
     }
     /// <summary>Loads what the host registered for a scene name (Engine.RegisterScene), at the end of the frame.</summary>

@@ -31,7 +31,6 @@ namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public class Canvas : Behaviour { public RenderMode renderMode; public int sortingOrder; public Camera worldCamera; }
-    public class CanvasGroup : Component { public float alpha = 1; public bool interactable = true, blocksRaycasts = true; }
 }
 
 namespace UnityEngine.EventSystems
@@ -41,7 +40,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public GameObject pointerPress;
         public PointerEventData(EventSystem es) { }
     }
     public interface IEventSystemHandler { }
@@ -66,18 +64,13 @@ namespace UnityEngine.UI
         Material mat;
         /// <summary>The graphic's own material, or a default one.</summary>
         public Material material { get { return mat ?? (mat = new Material(Shader.Find("UI/Default"))); } set { mat = value; } }
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
     }
     public class MaskableGraphic : Graphic { }
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
     }
-    public class RawImage : MaskableGraphic { public Texture texture; }
     public class Text : MaskableGraphic
     {
         public string text = "";
@@ -100,18 +93,10 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : Events.UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        internal override void Copied() { base.Copied(); }
         /// <summary>A click reaches onClick only when the button is active and interactable, as in Unity.</summary>
         public virtual void OnPointerClick(PointerEventData e) { if (IsInteractable()) onClick.Invoke(); }
     }
-    public class Toggle : Selectable
-    {
-        public bool isOn;
-        public ToggleGroup group;
-        public class ToggleEvent : Events.UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-    }
-    public class ToggleGroup : UIBehaviour { public bool allowSwitchOff; }
+    public class ToggleGroup : UIBehaviour { }
     public class InputField : Selectable
     {
         string value = "";
@@ -119,7 +104,6 @@ namespace UnityEngine.UI
         public int characterLimit;
         public class OnChangeEvent : Events.UnityEvent<string> { }
         public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public OnChangeEvent onEndEdit = new OnChangeEvent();
         /// <summary>Cut to characterLimit when one is set; mirrored into textComponent.</summary>
         public string text
         {
@@ -138,18 +122,14 @@ namespace UnityEngine.UI
     {
         float current;
         public float minValue, maxValue = 1;
-        public bool wholeNumbers;
         public float value { get { return current; } set { current = Mathf.Clamp(value, minValue, maxValue); } }
-        public float normalizedValue { get { return Mathf.InverseLerp(minValue, maxValue, current); } }
     }
     public class LayoutGroup : UIBehaviour { }
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing; }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         public FitMode horizontalFit, verticalFit;
     }
-    public class LayoutElement : UIBehaviour { public float preferredWidth, preferredHeight; }
 }

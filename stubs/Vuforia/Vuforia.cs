@@ -26,7 +26,6 @@ namespace Vuforia
         public enum PIXEL_FORMAT { UNKNOWN_FORMAT, RGB565, RGB888, GRAYSCALE, RGBA8888 }
         public int Width, Height;
         public PIXEL_FORMAT PixelFormat;
-        public byte[] Pixels;
     }
 
     public class CameraDevice
@@ -46,10 +45,8 @@ namespace Vuforia
     {
         public enum Status { NOT_FOUND = -1, UNKNOWN, UNDEFINED, DETECTED, TRACKED, EXTENDED_TRACKED }
         readonly List<ITrackableEventHandler> handlers = new List<ITrackableEventHandler>();
-        public string TrackableName = "page";
         public Status CurrentStatus { get; private set; } = Status.NOT_FOUND;
         public void RegisterTrackableEventHandler(ITrackableEventHandler h) { if (!handlers.Contains(h)) handlers.Add(h); }
-        public bool UnregisterTrackableEventHandler(ITrackableEventHandler h) { return handlers.Remove(h); }
 
         /// <summary>Host: the camera sees (TRACKED) or loses (NOT_FOUND) this page.</summary>
         public void SetSeen(bool seen)
