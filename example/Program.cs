@@ -35,7 +35,7 @@ public static class Program
                     case "tap": Tap(arg); break;
                     case "type": Type(arg, words.Length > 2 ? words[2] : ""); break;
                     case "see": case "lose": Page(words[0] == "see"); break;
-                    case "wait": Engine.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+                    case "wait": Watch(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "show": Show(); continue;
                     case "back": Input.Press(KeyCode.Escape); break;
                     case "quit": Engine.QuitRequested = true; break;
@@ -43,9 +43,26 @@ public static class Program
                 }
             }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }
-            Engine.Run(0.5f);
+            Watch(0.5f);
         }
         Console.WriteLine("The app quit.");
+    }
+
+    static readonly System.Collections.Generic.Dictionary<Text, string> seen = new System.Collections.Generic.Dictionary<Text, string>();
+
+    /// <summary>Runs frames for the given seconds and prints each text on screen as it changes.</summary>
+    static void Watch(float seconds)
+    {
+        for (float t = 0; t < seconds; t += 1f / 30f)
+        {
+            Engine.Step();
+            foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+            {
+                if (text.text.Length > 0 && (!seen.TryGetValue(text, out var old) || old != text.text))
+                    Console.WriteLine("  " + text.name + ": \"" + text.text + "\"");
+                seen[text] = text.text;
+            }
+        }
     }
 
     static GameObject Find(string name)
