@@ -134,7 +134,6 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler
 		SetContentVisible(false);
 		isContentShown = false;
 
-		prevLostTime = Time.time;
 		PageMarkersLostTimeHolder holder = GetComponentInParent<PageMarkersLostTimeHolder>();
 		if (holder)
 		{

@@ -23,7 +23,6 @@ namespace UnityEngine
 
         internal static void AddRoot(GameObject go) { objects.Add(go); }
         internal static void RemoveRoot(GameObject go) { objects.Remove(go); }
-        internal static void Unroot(GameObject go) { }
         internal static IEnumerable<GameObject> AllObjects() { return objects.Where(o => o).ToArray(); }
         internal static void Track(MonoBehaviour mb) { if (!live.Contains(mb)) live.Add(mb); }
         internal static void QueueDestroy(Object obj, float t) { destroyQueue.Add((obj, Time.time + t)); }

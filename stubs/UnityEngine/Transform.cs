@@ -61,7 +61,6 @@ namespace UnityEngine
             if (p == parentT) return;
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
             if (parentT != null) parentT.children.Remove(this);
-            else Engine.Unroot(gameObject);
             parentT = p;
             if (p != null) p.children.Add(this);
             if (worldPositionStays)
