@@ -16,8 +16,8 @@ public class KnightController : BaseSceneController
     }
 
     /// <summary>
-    /// The voice is paused rather than stopped, yet tracking found calls Play, which restarts the
-    /// clip from the start.
+    /// The voice is paused rather than stopped, so tracking found calls Play, which goes on with the
+    /// clip where it was.
     /// </summary>
     public override void OnTrackingLostAction()
     {

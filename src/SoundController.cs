@@ -63,9 +63,11 @@ public class SoundController : Singleton<SoundController> {
 	}
 
 	void Update(){
-		// Restores the effect volume once the clip ends on its own.
-		if(!audioSource.isPlaying && isPlayed)
+		// Restores the effect volume once the clip ends on its own; the next tap plays it again.
+		if(!audioSource.isPlaying && isPlayed){
 			AudioListener.volume = Singleton<CustomPlayerSettings>.Instance.effectVolume;
+			isPlayed = false;
+		}
 	}
 
 }

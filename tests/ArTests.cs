@@ -65,8 +65,10 @@ public class ArTests : EngineTest
         Click("CancelButton");
         Assert.False(Visible("Panda") || Shown("CancelButton"));
 
+        var overlay = GameObject.Find("MainPanel").transform.Find("PandaButtons");
         Object.DestroyImmediate(target.gameObject);
-        Assert.False(Shown("PandaButtons"));
+        Engine.Step();
+        Assert.True(overlay == null);
     }
 
     [Fact]
@@ -79,13 +81,18 @@ public class ArTests : EngineTest
         var voice = SoundController.Instance.GetComponent<AudioSource>();
         Assert.True(voice.isPlaying && voice.clip.name == "tell_en");
         Assert.Equal(0.1f, AudioListener.volume);
+        Engine.Run(1f);
         Click("SpeechButton");
         Assert.False(voice.isPlaying);
         Assert.Equal(1f, AudioListener.volume);
         Click("SpeechButton");
+        Assert.True(voice.isPlaying && voice.time >= 1f);
         Engine.Run(3f);
         Assert.False(voice.isPlaying);
         Assert.Equal(1f, AudioListener.volume);
+        // Ended by itself: one tap plays it again.
+        Click("SpeechButton");
+        Assert.True(voice.isPlaying);
         See(true);
         RunUntil(() => Visible("Panda"), 2f);
         See(false);

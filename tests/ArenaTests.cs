@@ -136,7 +136,8 @@ public class ArenaTests : EngineTest
         var mesh = group.GetComponent<MeshFilter>().mesh;
         Assert.Equal(6, mesh.vertexCount);
         Assert.Equal(new Vector3(11, 0, 0), mesh.vertices[4]);
-        Assert.True(group.activeSelf && group.GetComponent<MeshCollider>() != null);
+        Assert.True(Physics.Raycast(new Vector3(10.2f, 5, 0), Vector3.down, out var ground, 10f) && group.activeSelf);
+        Assert.True(ground.collider is MeshCollider && ground.distance == 4f);
         Assert.False(raw.transform.GetChild(0).gameObject.activeSelf);
     }
 

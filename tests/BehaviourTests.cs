@@ -60,13 +60,12 @@ public class BehaviourTests : EngineTest
         }
         var scrolling = strip.AddComponent<ScrollingScript>();
         scrolling.isLooping = true;
-        scrolling.speed = new Vector2(1, 0);
+        scrolling.speed = new Vector2(10, 0);
         strip.SetActive(true);
         Engine.Step();
-        strip.transform.GetChild(0).GetComponent<Renderer>().enabled = false;
-        Engine.Run(0.5f);
-        Assert.True(strip.transform.position.x < 0);
-        Assert.Equal(5.5f, strip.transform.GetChild(0).position.x, 1);
+        Engine.Run(1.3f);
+        Assert.Equal(-13f, strip.transform.position.x, 0);
+        Assert.Equal(-7f, strip.transform.GetChild(0).position.x, 0);
     }
 
     [Fact]

@@ -157,5 +157,9 @@ public class PandaTests : EngineTest
         Assert.Same(colouring, page.cubeMat.GetTexture("_MainTex"));
         CallEvent(page, "SoundHi");
         Assert.Equal("hi_en", page.GetComponent<AudioSource>().OneShots.Last().name);
+        // Leaving the page clears the colouring that it holds.
+        var cubes = page.GetComponent<RalsaroTargetScene>().colBockMaterials[0];
+        UnityEngine.Object.DestroyImmediate(page.transform.parent.gameObject);
+        Assert.Null(cubes.mainTexture);
     }
 }

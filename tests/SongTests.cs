@@ -244,7 +244,8 @@ public class SongTests : EngineTest
     [Fact]
     public void MasterSongFollowsThePage()
     {
-        var master = PageScene.Build<MasterController>(m => Song(m.karokeObj));
+        // Its first line starts with the song: the strips fail until it plays, and the frames go on.
+        var master = PageScene.Build<MasterController>(m => { Song(m.karokeObj); m.karokeObj.strParametres[0].stringStartTime = 0; });
         SingsWithThePage(master.karokeObj, master.anim);
     }
 

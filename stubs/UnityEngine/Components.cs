@@ -103,6 +103,7 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f, spatialBlend;
         float pos;
         bool playing, paused;
+        AudioClip playedClip;
         public readonly List<AudioClip> OneShots = new List<AudioClip>();
         public bool isPlaying { get { return playing && !paused; } }
         public float time { get { return pos; } set { pos = value; } }
@@ -118,7 +119,12 @@ namespace UnityEngine
             pos += dt * pitch;
             if (pos >= clip.length) { if (loop) pos = Mathf.Repeat(pos, clip.length); else { playing = false; pos = 0; } }
         }
-        public void Play() { if (!isActiveAndEnabled) return; playing = clip; paused = false; pos = 0; Engine.FrameEnded -= Tick; Engine.FrameEnded += Tick; }
+        public void Play()
+        {
+            if (!isActiveAndEnabled) return;
+            // A paused source resumes where it was; a stopped or finished one (or a new clip) starts from 0.
+            if (!(playing && paused && playedClip == clip)) pos = 0;
+            playedClip = clip; playing = clip; paused = false; Engine.FrameEnded -= Tick; Engine.FrameEnded += Tick; }
         public void Play(ulong delay) { Play(); }
         public void PlayOneShot(AudioClip c) { OneShots.Add(c); }
         public void PlayOneShot(AudioClip c, float vol) { OneShots.Add(c); }
@@ -209,7 +215,22 @@ namespace UnityEngine
     {
         bool on = true;
         public bool enabled { get { return on; } set { on = value; } }
-        public bool isVisible { get { return on && gameObject.activeInHierarchy; } }
+        /// <summary>True while the bounds are in front of an enabled camera and overlap its view.</summary>
+        public bool isVisible
+        {
+            get
+            {
+                if (!on || !gameObject.activeInHierarchy) return false;
+                var b = bounds;
+                foreach (Camera cam in FindObjectsOfType(typeof(Camera)))
+                {
+                    var v = Enumerable.Range(0, 8).Select(i => cam.WorldToViewportPoint(new Vector3(
+                        (i & 1) == 0 ? b.min.x : b.max.x, (i & 2) == 0 ? b.min.y : b.max.y, (i & 4) == 0 ? b.min.z : b.max.z))).Where(p => p.z > 0).ToList();
+                    if (v.Count > 0 && v.Min(p => p.x) <= 1 && v.Max(p => p.x) >= 0 && v.Min(p => p.y) <= 1 && v.Max(p => p.y) >= 0) return true;
+                }
+                return false;
+            }
+        }
         Material[] mats = { new Material(Shader.Find("Standard")) };
         bool shared = true;
         internal override void Copied() { mats = (Material[])mats.Clone(); shared = true; }
@@ -263,13 +284,29 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector3 center;
         public Vector3 size = Vector3.one;
-        public Bounds bounds { get { var t = transform; return new Bounds(t.TransformPoint(center), Vector3.Scale(t.lossyScale, size)); } }
+        public virtual Bounds bounds { get { var t = transform; return new Bounds(t.TransformPoint(center), Vector3.Scale(t.lossyScale, size)); } }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
     }
     public class BoxCollider : Collider { }
     public class SphereCollider : Collider { public float radius = 0.5f; }
     public class CapsuleCollider : Collider { public float radius = 0.5f, height = 2f; }
-    public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex; }
+    /// <summary>Added to an object, it takes the object's MeshFilter mesh; its bounds are that mesh's in the world.</summary>
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh; public bool convex;
+        internal override void Attach(GameObject go) { base.Attach(go); sharedMesh = go.GetComponent<MeshFilter>()?.sharedMesh; }
+        public override Bounds bounds
+        {
+            get
+            {
+                if (sharedMesh == null || sharedMesh.vertexCount == 0) return base.bounds;
+                var w = sharedMesh.vertices.Select(transform.TransformPoint).ToList();
+                var min = new Vector3(w.Min(p => p.x), w.Min(p => p.y), w.Min(p => p.z));
+                var max = new Vector3(w.Max(p => p.x), w.Max(p => p.y), w.Max(p => p.z));
+                return new Bounds((min + max) * 0.5f, max - min);
+            }
+        }
+    }
 
     public class Collision
     {

@@ -137,7 +137,7 @@ namespace UnityEngine
                 var top = c.stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
-                catch (Exception) { c.done = true; throw; }
+                catch (Exception ex) { c.done = true; Debug.LogException(ex); return; }
                 if (c.done) return;
                 if (!more)
                 {

@@ -255,14 +255,18 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
-            foreach (var ch in transform.children.ToArray()) ch.gameObject.DestroyNow();
-            if (activeState) { activeState = false; foreach (var c in components) if (c is Behaviour b) b.ActiveChanged(); }
-            foreach (var c in components.ToArray()) if (c is MonoBehaviour mb) mb.Destroyed();
+            // The whole hierarchy, parent first, is disabled and gets OnDestroy while all of it is alive.
+            var tree = GetComponentsInChildren<Transform>(true).Select(t => t.owner).ToList();
+            foreach (var go in tree) if (go.activeState) { go.activeState = false; foreach (var c in go.components.ToArray()) if (c is Behaviour b) b.ActiveChanged(); }
+            foreach (var go in tree) foreach (var c in go.components.ToArray()) if (c is MonoBehaviour mb) mb.Destroyed();
             var p = transform.parent;
             if (p) p.children.Remove(transform);
-            Engine.RemoveRoot(this);
-            foreach (var c in components) c.destroyed = true;
-            base.DestroyNow();
+            foreach (var go in tree)
+            {
+                Engine.RemoveRoot(go);
+                foreach (var c in go.components) c.destroyed = true;
+                go.destroyed = true;
+            }
         }
 
         internal GameObject CopyTree(Dictionary<object, object> map)
@@ -400,7 +404,7 @@ namespace UnityEngine
             if (m == null) return false;
             object r;
             try { r = m.Invoke(this, m.GetParameters().Length == 0 ? null : args); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return true; }
             if (r is IEnumerator en) StartCoroutine(en);
             return true;
         }
