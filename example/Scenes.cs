@@ -108,7 +108,6 @@ public static class Scenes
         dlc.SetActive(true);
         var getter = Add<DLCComponentGetter>("DLCComponentGetter");
         getter.fileErrorObject = Obj("FileError", canvas, false);
-        Btn("FileErrorOK", getter.fileErrorObject.transform, () => getter.fileErrorObject.SetActive(false));
 
         var manager = Obj("BooksManager", canvas);
         var screens = manager.AddComponent<ScreenManager>();
@@ -117,6 +116,7 @@ public static class Scenes
 
         var catalog = Panel("CatalogPanel", canvas);
         screens.initiallyOpen = catalog;
+        Btn("FileErrorOK", getter.fileErrorObject.transform, () => { getter.fileErrorObject.SetActive(false); screens.OpenPanel(catalog); });
         books.catalogAnimator = catalog;
         var list = catalog.transform;
         books.frameImage = Add<Image>("Frame", list, false);

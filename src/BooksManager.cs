@@ -52,6 +52,7 @@ public class BooksManager :Singleton<BooksManager>  {
 	public BookInfo currentBookInfo = null;
 	
 	private bool isFreeCurrentBook = false;
+	private Coroutine freeSpaceErrorRoutine;
 	
 	public AppPurchaser m_Purchaser = null;
 	public KeysController m_KeysController = null;
@@ -241,8 +242,9 @@ public class BooksManager :Singleton<BooksManager>  {
 				eventValuesDict.Add("Book ID", currentBookInfo.bookID);
 				Analytics.CustomEvent(eventType, eventValuesDict);
 				
-				StopCoroutine(ShowFreeSpaceError());
-				StartCoroutine(ShowFreeSpaceError());
+				if(freeSpaceErrorRoutine != null)
+					StopCoroutine(freeSpaceErrorRoutine);
+				freeSpaceErrorRoutine = StartCoroutine(ShowFreeSpaceError());
 				return;
 			}
 			

@@ -80,6 +80,7 @@ public class ControllerHome : BaseSceneController
     public void GoToFPS()
     {
         isFPS = true;
+        gameObject.SetActive(true);
         Singleton<ComponentGetter>.Instance.targetHome.isPreviewMode = false;
 
         joystik.GetComponent<Image>().enabled = true;
@@ -113,8 +114,8 @@ public class ControllerHome : BaseSceneController
         btnCancel.SetActive(false);
         btnWalk.SetActive(true);
         Singleton<ComponentGetter>.Instance.btnPhoto.SetActive(true);
-        // Hides this object itself, so leaving walk-through also removes the house until it is
-        // shown again.
+        // Hides this object itself, so leaving walk-through also removes the house until the next
+        // GoToFPS shows it again.
         gameObject.SetActive(false);
         isFPS = false;
 

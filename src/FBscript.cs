@@ -18,10 +18,7 @@ public class FBscript : MonoBehaviour {
 	
 	void Start () {
 		CallFBInit();
-		// OnEnable has already subscribed by now, so handlers are added twice and each event runs
-		// them twice.
-		SA_Singleton<SPFacebook>.Instance.OnAuthCompleteAction += LoginCall;
-		SA_Singleton<SPFacebook>.Instance.OnPostingCompleteAction += Callback;
+		// OnEnable and OnDisable alone subscribe and unsubscribe the handlers.
 	}
 
 	public void OnExitFromScene()

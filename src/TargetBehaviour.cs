@@ -42,6 +42,7 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler
 	private bool isTracked = false;
 	private bool isWaitingForScan = false;
 	private bool isContentShown = false;
+	private bool isContentLoaded = false;
 
 	void Start()
 	{
@@ -51,12 +52,6 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler
 		controller = GetComponentInChildren<BaseSceneController>(true);
 		targetScene = GetComponentInChildren<AbstractTargetScene>(true);
 		SetContentVisible(false);
-
-		if (controller)
-		{
-			MonoBehaviour runner = controller.isActiveAndEnabled ? (MonoBehaviour)controller : this;
-			runner.StartCoroutine(controller.LoadContentFromBundle());
-		}
 	}
 
 	public void OnTrackableStateChanged(TrackableBehaviour.Status previousStatus, TrackableBehaviour.Status newStatus)
@@ -76,6 +71,13 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler
 	private void OnTrackingFound()
 	{
 		isTracked = true;
+		// The page's content is loaded the first time the page is found.
+		if (controller && !isContentLoaded)
+		{
+			isContentLoaded = true;
+			MonoBehaviour runner = controller.isActiveAndEnabled ? (MonoBehaviour)controller : this;
+			runner.StartCoroutine(controller.LoadContentFromBundle());
+		}
 		PageMarkersLostTimeHolder holder = GetComponentInParent<PageMarkersLostTimeHolder>();
 		if (holder)
 		{
@@ -142,7 +144,11 @@ public class TargetBehaviour : MonoBehaviour, ITrackableEventHandler
 			holder.SetLostTime(Time.time);
 		}
 		if (targetDetector)
+		{
+			// The lost page's bounds are dropped, so the new scan puts no particles on its outline.
+			targetDetector.SetTargetBounds(TargetPosInfo.Default(), false);
 			targetDetector.StartScan();
+		}
 		if (HelpController.Instance)
 			HelpController.Instance.ShowFirstStep();
 	}

@@ -75,6 +75,8 @@ public class ArTests : EngineTest
     public void NarrationPlaysFromTheSpeechBundleAndTogglesWithItsButton()
     {
         StartFreeBook();
+        Assert.False(Shown("SpeechButton"));
+        See(true);
         Assert.True(Shown("SpeechButton"));
         Assert.Equal("tell_en", SoundController.Instance.speechSound.name);
         Click("SpeechButton");
@@ -184,6 +186,13 @@ public class ArTests : EngineTest
         Assert.Equal(Color.green.g, particle.GetComponent<SpriteRenderer>().material.color.g);
         Assert.Equal(0f, particle.transform.position.y, 3);
         Assert.False(Shown("HelpPointAtPage"));
+
+        // A lost page's outline gets no more particles.
+        See(true);
+        RunUntil(() => detector.IsScanEnded());
+        See(false);
+        Engine.Run(1.1f);
+        Assert.False(detector.IsScanEnded() || Shown("ScanParticle(Clone)"));
     }
 
     [Fact]
@@ -273,14 +282,20 @@ public class ArTests : EngineTest
         Click("ShareButton");
         Assert.True(SA_Singleton<SPFacebook>.Instance.IsLoggedIn);
         Assert.Equal("Your photo is posted", Get<Text>("MessageText").text);
-        var png = File.ReadAllBytes(Directory.GetFiles(posts)[0]);
+        var png = File.ReadAllBytes(Directory.GetFiles(posts).Single());
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4).ToArray());
         Engine.Run(2.1f);
-        int count = Directory.GetFiles(posts).Length;
-        Click("ShareButton");
-        Assert.True(Directory.GetFiles(posts).Length > count);
-        Engine.Run(2.1f);
         Assert.False(Shown("FreezePanel"));
+
+        // Back in the book after the menu, one share is still one post.
+        Click("HomeButton");
+        RunUntil(() => Shown("FreeBook"));
+        Click("FreeBook");
+        Click("StartButton");
+        RunUntil(() => Shown("ShareButton"));
+        FB.Logout();
+        Click("ShareButton");
+        Assert.Equal(2, Directory.GetFiles(posts).Length);
     }
 
     [Fact]
@@ -309,5 +324,7 @@ public class ArTests : EngineTest
         Assert.True(TrackerManager.Instance.GetTracker<ObjectTracker>().IsActive && getter.btnPhoto.activeSelf && home.btnWalk.activeSelf);
         Assert.True(getter.ARCamera.GetComponent<Camera>().enabled);
         Assert.True(HelpController.Instance.firstStep.activeSelf);
+        home.GoToFPS();
+        Assert.True(home.gameObject.activeSelf && home.home.activeSelf);
     }
 }

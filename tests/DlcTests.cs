@@ -72,6 +72,8 @@ public class DlcTests : EngineTest
         Assert.True(Shown("SpaceError"));
         Assert.Empty(AssetBundleManager.m_DownloadingBundles);
         Assert.Contains(Analytics.Events, e => e.name == "DLC Space Error");
+        Engine.Run(2f);
+        Click("DownloadBundleButton");
         Engine.Run(2.9f);
         Assert.True(Shown("SpaceError"));
         Engine.Run(0.2f);
@@ -146,10 +148,12 @@ public class DlcTests : EngineTest
         Download();
         DLCInitialization.Instance.DeleteAssetBundle("panda");
         File.Delete(Path.Combine(server, "Bundles/1/Android/panda"));
-        DLCContentManager.Instance.LoadDownloadedScene(BooksManager.Instance.currentBookInfo.bundlesToLoadParametres, Scenes.FreeBookID);
+        Click("StartButton");
         RunUntil(() => Shown("FileError"), 3f);
         Engine.Run(1f);
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        Click("FileErrorOK");
+        Assert.True(Shown("CatalogPanel") && !Shown("LoadingPanel") && !Shown("FileError"));
     }
 
     [Fact]

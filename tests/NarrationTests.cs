@@ -64,6 +64,10 @@ public class NarrationTests : EngineTest
         }, typeof(AudioSource));
         var audio = comic.GetComponent<AudioSource>();
         var parts = comic.comixContentContainer;
+        Engine.Run(0.5f);
+        Assert.False(audio.isPlaying || Shown("SpeechButton"));
+        Assert.Equal(0f, parts[0].imageMaterial.color.a);
+        See(true);
         Engine.Run(0.2f);
         Assert.Equal("part1_en", audio.clip.name);
         Assert.True(audio.isPlaying && !comic.restartButton.activeSelf);
@@ -74,7 +78,6 @@ public class NarrationTests : EngineTest
         Assert.Equal("part2_en", audio.clip.name);
         Assert.Equal(1f, parts[0].imageMaterial.color.a);
         // A part paused while the page is away does not count as finished.
-        See(true);
         See(false);
         Engine.Run(3f);
         Assert.Equal("part2_en", audio.clip.name);
