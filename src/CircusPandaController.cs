@@ -279,8 +279,9 @@ public class CircusPandaController : BaseSceneController
 
 		// Clearing the clip once playback ends keeps OnTrackingFoundAction from replaying a
 		// finished line when the page comes back into view.
+		// While the page is lost (animator off) the clip is only paused.
 		if (audioSourceForPandaVoice
-			&& !audioSourceForPandaVoice.isPlaying)
+			&& !audioSourceForPandaVoice.isPlaying && animatorHero.enabled)
 		{
 			audioSourceForPandaVoice.clip = null;
 		}
@@ -289,7 +290,7 @@ public class CircusPandaController : BaseSceneController
 		// at a time while playSound stays set.
 		if (playSound && playDay)
 		{
-			StartCoroutine(PlayDay());
+			StartCoroutine("PlayDay");
 		}   
 	}
 
@@ -359,6 +360,8 @@ public class CircusPandaController : BaseSceneController
 		animatorHero.enabled = false;
 		animatorBook.enabled = false;
 		animatorArena.enabled = false;
+		// A pending prompt waits for the page; tracking found re-arms it.
+		StopCoroutine("PlayDay");
 
 		if(!mainThemeSource)
 		{

@@ -64,9 +64,10 @@ public class NewYearController : BaseSceneController
 	public override void Update()
 	{
 		base.Update ();
-		// The party starts once the intro clip, audioClip[0], has finished; PartyOn ignores repeat
-		// calls while the party is running.
-		if(audioControl.clip == audioClip[0] && !audioControl.isPlaying)
+		// The party starts once the intro clip, audioClip[0], has finished while the page is seen
+		// (a lost page turns the animator off and only pauses it); PartyOn ignores repeat calls
+		// while the party is running.
+		if(audioControl.clip == audioClip[0] && !audioControl.isPlaying && anim.enabled)
 		{
 			PartyOn();
 		}
@@ -154,6 +155,8 @@ public class NewYearController : BaseSceneController
 				timerScript[i].shot = false;
 			}
 			audioControl.Stop();
+			// A cancelled party stays silent when the page comes back.
+			audioControl.clip = null;
 			anim.ResetTrigger("dance");
 			anim.SetTrigger("idle");
 			isPartyStart = false;

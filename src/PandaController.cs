@@ -280,8 +280,9 @@ public class PandaController : BaseSceneController
     {
         base.Update();
         // Clearing a finished clip stops OnTrackingFoundAction from replaying it, since that
-        // method only resumes a clip that is still set.
-        if (audioSourceForPandaVoice && !audioSourceForPandaVoice.isPlaying)
+        // method only resumes a clip that is still set. While the page is lost (animator off) the
+        // clip is only paused.
+        if (audioSourceForPandaVoice && !audioSourceForPandaVoice.isPlaying && anim.enabled)
         {
             audioSourceForPandaVoice.clip = null;
         }
@@ -298,7 +299,7 @@ public class PandaController : BaseSceneController
         // finishes, so the prompt repeats until the button is pressed.
         if (playSound && playDay)
         {
-            StartCoroutine(PlayDay());
+            StartCoroutine("PlayDay");
         }
     }
     #endregion MonoBehaviour functions Func
@@ -344,6 +345,8 @@ public class PandaController : BaseSceneController
         // and re-enabling them continues from there.
         anim.enabled = false;
         animBook.enabled = false;
+        // A pending prompt waits for the page; tracking found re-arms it.
+        StopCoroutine("PlayDay");
 
         if(audioSourceForPandaVoice != null && audioSourceForPandaVoice.clip != null)
         {

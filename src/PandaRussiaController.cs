@@ -232,9 +232,9 @@ public class PandaRussiaController : BaseSceneController
     {
         base.Update();
 
-        // When the about clip ends on its own, the scene resets. A clip that is paused also reads
-        // as not playing, but tracking loss has disabled Update only if the base class does so.
-        if (goAbout)
+        // When the about clip ends on its own, the scene resets. A clip paused by tracking loss also
+        // reads as not playing, so nothing is checked while the page is lost (animator off).
+        if (goAbout && anim.enabled)
         {
             if (!audioSourceForPandaVoice.isPlaying && audioSourceForPandaVoice.clip == audioAbout)
             {
@@ -244,7 +244,7 @@ public class PandaRussiaController : BaseSceneController
         }
 
         // Once a clip has ended it is cleared, so re-tracking does not replay a finished line.
-        if (salsaComponent.audioSrc && !salsaComponent.audioSrc.isPlaying)
+        if (salsaComponent.audioSrc && !salsaComponent.audioSrc.isPlaying && anim.enabled)
         {
             salsaComponent.audioSrc.clip = null;
         }
@@ -259,7 +259,7 @@ public class PandaRussiaController : BaseSceneController
         // start of PlayDay, so only one runs at a time, repeating the give-five line every 8 s.
         if (playSound && playDay)
         {
-            StartCoroutine(PlayDay());
+            StartCoroutine("PlayDay");
         }
     }
 
@@ -289,8 +289,8 @@ public class PandaRussiaController : BaseSceneController
         // Setting playDay again lets the give-five loop restart if tracking loss interrupted it.
         playDay = true;
 
-        // The about clip is resumed explicitly. Play on the line above restarts any non-null clip
-        // from the beginning.
+        // The about clip is resumed explicitly, though Play on the line above already goes on with
+        // a paused clip where it was.
         if (audioSourceForPandaVoice.clip == audioAbout)
         {
             audioSourceForPandaVoice.UnPause();
@@ -303,6 +303,8 @@ public class PandaRussiaController : BaseSceneController
 
         anim.enabled = false;
         animBook.enabled = false;
+        // A pending prompt waits for the page; tracking found re-arms it.
+        StopCoroutine("PlayDay");
         if (audioSourceForPandaVoice != null && audioSourceForPandaVoice.clip != null && audioSourceForPandaVoice.isPlaying)
         {
             audioSourceForPandaVoice.Pause();

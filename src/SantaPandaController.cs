@@ -315,8 +315,9 @@ public class SantaPandaController : BaseSceneController
         base.Update();
 
         // When the "about" clip ends naturally, the scene resets. The clip check keeps the reset
-        // from firing after another line has replaced the clip.
-        if (goAbout)
+        // from firing after another line has replaced the clip; while the page is lost (animator
+        // off) the clip is only paused.
+        if (goAbout && anim.enabled)
         {
             if (!audioSourceForPandaVoice.isPlaying && audioSourceForPandaVoice.clip == audioAbout)
             {
@@ -327,7 +328,7 @@ public class SantaPandaController : BaseSceneController
 
         // Clearing a finished clip matters because OnTrackingFoundAction replays any non-null
         // clip, which would repeat the last line when tracking returns.
-        if (salsaComponent.audioSrc && !salsaComponent.audioSrc.isPlaying)
+        if (salsaComponent.audioSrc && !salsaComponent.audioSrc.isPlaying && anim.enabled)
         {
             salsaComponent.audioSrc.clip = null;
         }
@@ -346,7 +347,7 @@ public class SantaPandaController : BaseSceneController
         {
             if (playDay)
             {
-                StartCoroutine(PlayDay());
+                StartCoroutine("PlayDay");
             }
         }
     }
@@ -396,6 +397,8 @@ public class SantaPandaController : BaseSceneController
         base.OnTrackingLostAction();
         anim.enabled = false;
         animBook.enabled = false;
+        // A pending prompt waits for the page; tracking found re-arms it.
+        StopCoroutine("PlayDay");
 
         if(audioSourceForPandaVoice != null && audioSourceForPandaVoice.clip != null && audioSourceForPandaVoice.isPlaying)
         {

@@ -202,15 +202,15 @@ public class ZooPandaController : BaseSceneController
 		base.Update();
 
 		// Clearing the clip once it stops means the tracking-found handler resumes only speech
-		// that was paused mid-line, not a finished line.
-		if (audioSourceForPandaVoice && !audioSourceForPandaVoice.isPlaying)
+		// that was paused mid-line (the page lost, animator off), not a finished line.
+		if (audioSourceForPandaVoice && !audioSourceForPandaVoice.isPlaying && animatorHero.enabled)
 			audioSourceForPandaVoice.clip = null;
 
 
 		// While the high-five is on offer, this starts the reminder loop; playDay is cleared
 		// inside the coroutine at once, so only one reminder coroutine runs at a time.
 		if (playSound && playDay)
-			StartCoroutine(PlayDay());
+			StartCoroutine("PlayDay");
 	}
 
 	public override void OnTrackingFoundAction()
@@ -293,6 +293,8 @@ public class ZooPandaController : BaseSceneController
 
 		animatorHero.enabled = false;
 		animatorBook.enabled = false;
+		// A pending prompt waits for the page; tracking found re-arms it.
+		StopCoroutine("PlayDay");
 		if (!mainThemeSource)
 		{
 			mainThemeSource = Singleton<ComponentGetter>.Instance.bookMainThemeSource;

@@ -51,7 +51,13 @@ public class CelebrationTests : EngineTest
         See(true);
         page.StartParty();
         Assert.True(getter.newyearSource.isPlaying && page.btnAgain.activeSelf && !page.btnStart.activeSelf);
-        Engine.Run(1.1f);
+        // Lost during the intro: the party waits until the intro ends on a seen page.
+        Engine.Run(0.5f);
+        See(false);
+        Engine.Run(1f);
+        Assert.False(page.anim.triggers.Contains("dance") || getter.newyearSource.isPlaying);
+        See(true);
+        Engine.Run(0.6f);
         Assert.Equal("party", getter.newyearSource.clip.name);
         Assert.True(page.timerScript.All(t => t.shot) && page.anim.triggers.Contains("dance"));
         Assert.Same(page.girlyandaOn, page.treeMeshRenderer.materials[2]);
@@ -59,6 +65,9 @@ public class CelebrationTests : EngineTest
         Assert.InRange(page.materialObj.GetFloat("_Intensity"), 0.05f, 0.7f);
         page.CancelParty();
         Assert.True(page.btnStart.activeSelf && !getter.newyearSource.isPlaying && page.timerScript.All(t => !t.shot));
+        See(false);
+        See(true);
+        Assert.False(getter.newyearSource.isPlaying);
         page.SetNight();
         Assert.False(getter.sceneLight.enabled || page.shadowObj.activeSelf);
         page.SetDay();

@@ -37,10 +37,17 @@ public class PandaTests : EngineTest
         See(false);
         Assert.False(voice.isPlaying || hero.enabled);
         See(true);
-        Assert.True(hero.enabled);
+        Assert.True(hero.enabled && voice.isPlaying && voice.clip.name == "hi_en");
         CallEvent(page, "PandaHandOn");
         Assert.True(btnFive.activeSelf);
-        Engine.Run(8.2f);
+        // The prompt waits while the page is away, then comes every 8 s from its return.
+        Engine.Run(4f);
+        See(false);
+        for (int i = 0; i < 300; i++) { Engine.Step(); Assert.False(voice.isPlaying); }
+        See(true);
+        Engine.Run(7.8f);
+        Assert.False(voice.isPlaying);
+        Engine.Run(0.4f);
         Assert.Equal("giveFive_en", voice.clip.name);
         CallEvent(page, "GoFive");
         Assert.False(btnFive.activeSelf || voice.isPlaying);
@@ -72,6 +79,17 @@ public class PandaTests : EngineTest
         Assert.Contains("start", page.GetComponent<Animator>().triggers);
     }
 
+    /// <summary>The about talk, lost halfway, goes on when the page returns; the reset comes when it ends.</summary>
+    void AboutWaitsForThePage(Animator anim)
+    {
+        Engine.Run(1f);
+        See(false);
+        Engine.Run(3f);
+        See(true);
+        Assert.True(voice.isPlaying && !anim.triggers.Contains("start"));
+        Engine.Run(1.2f);
+    }
+
     [Fact]
     public void SantaPandaStartsAgainWhenAboutEnds()
     {
@@ -81,7 +99,7 @@ public class PandaTests : EngineTest
         page.GoTalk();
         Assert.True(voice.isPlaying && voice.clip == page.audioAbout);
         Assert.Contains("talk", page.GetComponent<Animator>().triggers);
-        Engine.Run(2.2f);
+        AboutWaitsForThePage(page.GetComponent<Animator>());
         Assert.Contains("start", page.GetComponent<Animator>().triggers);
         Assert.True(page.sparklesSys.isPlaying);
     }
@@ -94,7 +112,7 @@ public class PandaTests : EngineTest
         page.GetComponent<Animator>().triggers.Clear();
         page.GoTalk();
         Assert.Equal("about_en", voice.clip.name);
-        Engine.Run(2.2f);
+        AboutWaitsForThePage(page.GetComponent<Animator>());
         Assert.Contains("start", page.GetComponent<Animator>().triggers);
         Assert.False(page.book.activeSelf);
     }
