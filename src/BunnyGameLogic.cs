@@ -107,7 +107,7 @@ public class BunnyGameLogic : MonoBehaviour
 
 	public void SetTimeLabel()
 	{
-		timeText.text = ": " + secCount.ToString("00");
+		timeText.text = ": " + Mathf.Max(secCount, 0f).ToString("00");
 	}
 
 	private void EndGame()
@@ -134,8 +134,8 @@ public class BunnyGameLogic : MonoBehaviour
 		if (isGamePlaying)
 		{
 			secCount -= Time.deltaTime;
-			// The label is refreshed after EndGame, so the final time can read slightly below zero
-			// and rounds to "00".
+			// The label is refreshed after EndGame, so the final time can read slightly below zero;
+			// the label shows it as "00".
 			if (secCount <= 0f)
 			{
 				EndGame();

@@ -102,8 +102,10 @@ public class CakeController : BaseSceneController
 		{
 			particlesArray[i].Stop();
 		}
-		// Stops a pending PartyOn so the fireworks cannot start while the target is out of view.
+		// Stops a pending PartyOn so the fireworks cannot start while the target is out of view,
+		// and the song with it.
 		StopAllCoroutines();
+		audioControl.Stop();
 	}
 
 	private void Start()

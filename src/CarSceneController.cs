@@ -70,6 +70,7 @@ public class CarSceneController : BaseSceneController
     public override void OnTrackingLostAction()
     {
         base.OnTrackingLostAction();
+        audioSource.Pause();
 
         // Losing the card always returns the scene to summer and day.
         SetNormalMode();

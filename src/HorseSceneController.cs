@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays this object's own AudioSource when the page is found and does not stop it when the page is
-/// lost.
+/// Plays this object's own AudioSource when the page is found and pauses it when the page is lost.
 /// </summary>
 public class HorseSceneController : BaseSceneController
 {
@@ -29,6 +28,7 @@ public class HorseSceneController : BaseSceneController
     {
         base.OnTrackingLostAction();
         Debug.Log("OnTrackingLostAction");
+        audioSource.Pause();
     }
 
     void Start()

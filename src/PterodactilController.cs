@@ -38,6 +38,8 @@ public class PterodactilController : BaseSceneController {
 		if (cloudObj) {
 			cloudObj.SetActive (false);
 		}
+		// The clouds stop until the page is found again.
+		isGo = false;
 		audioSrc.Pause();
 	}
 

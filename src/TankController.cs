@@ -104,11 +104,12 @@ public class TankController : BaseSceneController
     {
         base.OnTrackingLostAction();
 
-        // Clears held-button and fire state, since a button release can be missed while the page
-        // is not visible.
+        // Clears held-button and fire state, and stops the motor sound, since a button release can
+        // be missed while the page is not visible.
         fireBlock = false;
         left = false;
         right = false;
+        audio.Stop();
     }
 
     public override void OnObjectDestroy()

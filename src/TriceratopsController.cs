@@ -144,7 +144,7 @@ public class TriceratopsController : BaseSceneController {
 			// comparisons in the button handlers can match.
 			if (obj.transform.localPosition.z < destLeft) 
 			{
-				obj.transform.Translate (new Vector3 (0, 0, Time.deltaTime * speedSide));
+				obj.transform.localPosition += new Vector3 (0, 0, Time.deltaTime * speedSide);
 			} 
 			else 
 			{
@@ -159,7 +159,7 @@ public class TriceratopsController : BaseSceneController {
 		{
 			if (obj.transform.localPosition.z > destRight) 
 			{
-				obj.transform.Translate (new Vector3 (0, 0, -Time.deltaTime * speedSide));
+				obj.transform.localPosition += new Vector3 (0, 0, -Time.deltaTime * speedSide);
 			} 
 			else 
 			{

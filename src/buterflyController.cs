@@ -203,9 +203,9 @@ public class buterflyController : BaseSceneController
     {
         base.Update();
 
-        // Shows the speech button again once the last stage clip has finished, which is only
-        // checked for the Russian and English clips.
-        if(audioSource.clip == audioClip[2] || audioSource.clip == audioClipEn[2])
+        // Shows the speech button again once the last stage clip has finished, in any language,
+        // while the interactive run is still on screen (a lost page leaves it).
+        if(intScene.activeSelf && baboch.activeSelf && !flagInt)
         {
             if (!audioSource.isPlaying)
             {

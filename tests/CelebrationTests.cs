@@ -9,8 +9,8 @@ public class CelebrationTests : EngineTest
     [Fact]
     public void ButterflyGrowsThroughItsLifeCycleWithNarration()
     {
-        I2.Loc.LocalizationManager.CurrentLanguageCode = "ru";
-        var page = PageScene.Build<buterflyController>(b => { b.boom.AddComponent<ParticleSystem>(); b.audioClip = new[] { Clip("egg"), Clip("cocoon"), Clip("butterfly") }; b.audioClipEn = new[] { Clip("en1"), Clip("en2"), Clip("en3") }; });
+        I2.Loc.LocalizationManager.CurrentLanguageCode = "he";
+        var page = PageScene.Build<buterflyController>(b => { b.boom.AddComponent<ParticleSystem>(); b.audioClipHe = new[] { Clip("egg"), Clip("cocoon"), Clip("butterfly") }; b.audioClipEn = new[] { Clip("en1"), Clip("en2"), Clip("en3") }; });
         Engine.Step();
         See(true);
         Assert.True(page.btnInteractive.activeSelf && !page.btnCancel.activeSelf);
@@ -24,9 +24,9 @@ public class CelebrationTests : EngineTest
         Assert.True(page.baboch.activeSelf && page.audioSource.clip.name == "butterfly");
         Engine.Run(2.1f);
         Assert.True(SoundController.Instance.speechButton.activeSelf);
-        page.Interactive();
         See(false);
         Assert.True(page.animScene.activeSelf && !page.intScene.activeSelf && page.btnInteractive.activeSelf);
+        Assert.False(SoundController.Instance.speechButton.activeSelf);
     }
 
     [Fact]
@@ -87,6 +87,9 @@ public class CelebrationTests : EngineTest
         Assert.Equal(": 02", ny.gameLogic.carrotsLabel.text);
         Assert.True(ny.gameLogic.resultWindow.activeSelf && !carrot.gameObject.activeSelf);
         Assert.Equal("Ты собрал 2 морковки", ny.gameLogic.resultText.text);
+        ny.gameLogic.StartGame();
+        Engine.Run(60.1f);
+        Assert.Equal(": 00", ny.gameLogic.timeText.text);
         ny.gameLogic.ExitFromGame();
         Assert.True(getter.mainCanvas.enabled && !ny.gameObjects.activeSelf && page.shadowProjector.activeSelf);
     }
@@ -160,5 +163,8 @@ public class CelebrationTests : EngineTest
         Engine.Step();
         Assert.True(flame.isPlaying && page.timerScript.All(t => !t.shot) && !page.GetComponent<AudioSource>().isPlaying);
         Assert.False(page.timerScript[0].particles[0].isPlaying);
+        page.StartParty();
+        See(false);
+        Assert.False(page.GetComponent<AudioSource>().isPlaying);
     }
 }

@@ -34,6 +34,9 @@ public class CharacterTests : EngineTest
         Engine.Run(1.1f);
         tank.Shot();
         Assert.Equal(2, audio.OneShots.Count);
+        tank.PressLeft();
+        See(false);
+        Assert.False(audio.isPlaying);
         var shell = Scenes.Obj("Shell", null, false);
         var boom = shell.AddComponent<TankAnimation>();
         Scenes.Add<ParticleSystem>("Fire", shell.transform, false);
@@ -45,7 +48,7 @@ public class CharacterTests : EngineTest
     [Fact]
     public void CarRidesOnIceAtNightAndHonks()
     {
-        var car = PageScene.Build<CarSceneController>(c => c.objectsForNight = new[] { Scenes.Obj("Lamp", c.transform) }, typeof(AudioSource));
+        var car = PageScene.Build<CarSceneController>(c => { c.objectsForNight = new[] { Scenes.Obj("Lamp", c.transform) }; c.GetComponent<AudioSource>().clip = Clip("engine", 30); }, typeof(AudioSource));
         Engine.Step();
         See(true);
         Assert.True(car.carAnimator.GetCurrentAnimatorStateInfo(0).IsName("Ride") && car.summerBackground.activeSelf && car.btnWinter.activeSelf);
@@ -60,6 +63,7 @@ public class CharacterTests : EngineTest
         Assert.True(car.claksonSource.isPlaying);
         See(false);
         Assert.True(car.roadRenderer.material.mainTexture == car.roadTexture && car.btnNight.activeSelf && !car.objectsForNight[0].activeSelf);
+        Assert.False(car.GetComponent<AudioSource>().isPlaying);
         Assert.Equal(0, car.isIceMode);
     }
 

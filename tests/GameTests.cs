@@ -48,7 +48,7 @@ public class GameTests : EngineTest
         game.GameOne();
         Engine.Step();
         Assert.True(game.scoreTable.activeSelf && game.ArrowObj.activeSelf && game.btnKick.activeSelf && !game.btnOne.activeSelf);
-        Assert.Equal("1/3 Round\nHit 1 playe", game.gameInfo.text);
+        Assert.Equal("1/3 Round\nHit 1 player", game.gameInfo.text);
         Engine.Run(0.5f);
         Assert.NotEqual(0f, game.arrowObj.eulerAngles.z);
         game.GoKick();
@@ -77,11 +77,18 @@ public class GameTests : EngineTest
         See(true);
         runner.StartGame();
         Assert.True(runner.btnLeft.activeSelf && runner.btnRight.activeSelf && !runner.btnStart.activeSelf && Scrolls(runner.animatedObj));
+        // Facing +x, as in the scene: each lane change moves on the lanes' axis only.
         runner.obj.transform.localPosition = Vector3.zero;
+        runner.obj.transform.localEulerAngles = new Vector3(0, 90, 0);
         runner.PressButtonLeft();
         Engine.Run(0.5f);
-        Assert.Equal(7f, runner.obj.transform.localPosition.z);
+        Assert.Equal(new Vector3(0, 0, 7), runner.obj.transform.localPosition);
         Assert.Equal(7f, runner.colObj.center.z);
+        runner.PressButtonRight();
+        Engine.Run(0.5f);
+        runner.PressButtonRight();
+        Engine.Run(0.5f);
+        Assert.Equal(new Vector3(0, 0, -7), runner.obj.transform.localPosition);
         Engine.Run(0.2f);
         Assert.True(runner.objJump.activeSelf);
         Touch(runner, "Push");

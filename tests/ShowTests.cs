@@ -189,6 +189,7 @@ public class ShowTests : EngineTest
         ptero.Bochka();
         Assert.Contains("bochka", ptero.anim.triggers);
         See(false);
+        Engine.Run(1f);
         Assert.False(ptero.cloudObj.activeSelf || ptero.anim.enabled);
     }
 }

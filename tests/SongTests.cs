@@ -220,9 +220,11 @@ public class SongTests : EngineTest
         Engine.Step();
         Assert.False(horse.GetComponent<AudioSource>().isPlaying);
         See(true);
-        Assert.True(horse.GetComponent<AudioSource>().isPlaying);
+        Engine.Run(1f);
         See(false);
-        Assert.False(horse.roadRenderer.enabled);
+        Assert.False(horse.roadRenderer.enabled || horse.GetComponent<AudioSource>().isPlaying);
+        See(true);
+        Assert.True(horse.GetComponent<AudioSource>().isPlaying && horse.GetComponent<AudioSource>().time >= 1f);
     }
 
     [Fact]
