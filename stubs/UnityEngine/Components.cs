@@ -124,7 +124,9 @@ namespace UnityEngine
             if (!isActiveAndEnabled) return;
             // A paused source resumes where it was; a stopped or finished one (or a new clip) starts from 0.
             if (!(playing && paused && playedClip == clip)) pos = 0;
-            playedClip = clip; playing = clip; paused = false; Engine.FrameEnded -= Tick; Engine.FrameEnded += Tick; }
+            playedClip = clip; playing = clip; paused = false;
+            Engine.FrameEnded -= Tick; Engine.FrameEnded += Tick;
+        }
         public void Play(ulong delay) { Play(); }
         public void PlayOneShot(AudioClip c) { OneShots.Add(c); }
         public void PlayOneShot(AudioClip c, float vol) { OneShots.Add(c); }
