@@ -541,7 +541,9 @@ public class CircusPandaController : BaseSceneController
 		book.SetActive(false);
 		btnFive.SetActive(false);
 
-		// playDay true with playSound false leaves the prompt armed but idle until PandaHandOn.
+		// playDay true with playSound false leaves the prompt armed but idle until PandaHandOn; a
+		// prompt still waiting is stopped so it does not speak after the reset.
+		StopCoroutine("PlayDay");
 		playDay = true;
 		playSound = false;
 	

@@ -477,7 +477,7 @@ public class PandaController : BaseSceneController
         for (int i = 0; i < starObj.Length; i++)
         {
             starObj[i].GetComponent<Rigidbody>().velocity = Vector3.zero;
-            starObj[i].GetComponent<Rigidbody>().AddForceAtPosition(new Vector3(150, 50, 150), new Vector3(starObj[i].transform.localPosition.x + 200, starObj[i].transform.localPosition.y + 50, starObj[i].transform.localPosition.z - 100));
+            starObj[i].GetComponent<Rigidbody>().AddForceAtPosition(new Vector3(150, 50, 150), new Vector3(starObj[i].transform.position.x + 200, starObj[i].transform.position.y + 50, starObj[i].transform.position.z - 100));
         }        
     }
     #endregion Magic Book Methods
@@ -536,6 +536,9 @@ public class PandaController : BaseSceneController
         for (int i = 0; i < starObj.Length; i++)
         {
             starObj[i].transform.localPosition = startPos[i];
+            // The push from GoRight is taken off too, so the stars stay where they are put.
+            starObj[i].GetComponent<Rigidbody>().velocity = Vector3.zero;
+            starObj[i].GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
         }
 
         bookFirstPage = false;
@@ -544,6 +547,8 @@ public class PandaController : BaseSceneController
         mgcStick.SetActive(false);
         book.SetActive(false);
         btnFive.SetActive(false);
+        // A prompt still waiting would otherwise speak after the reset.
+        StopCoroutine("PlayDay");
         playDay = true;
         playSound = false;
     }

@@ -95,7 +95,7 @@ public class PandaControllerSecond : BaseSceneController
         {
             cubeMat.SetTexture("_MainTex", texWhite_He);
         }
-        else if (LocalizationManager.CurrentLanguageCode == "cz" && texWhite_CZ)
+        else if (LocalizationManager.CurrentLanguageCode == "cs" && texWhite_CZ)
         {
             cubeMat.SetTexture("_MainTex", texWhite_CZ);
         }

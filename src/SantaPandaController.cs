@@ -511,7 +511,7 @@ public class SantaPandaController : BaseSceneController
         for (int i = 0; i < starObj.Length; i++)
         {
             starObj[i].GetComponent<Rigidbody>().velocity = Vector3.zero;
-            starObj[i].GetComponent<Rigidbody>().AddForceAtPosition(new Vector3(150f, 50, 150f), new Vector3(starObj[i].transform.localPosition.x + 200f, starObj[i].transform.localPosition.y + 50f, starObj[i].transform.localPosition.z - 100));
+            starObj[i].GetComponent<Rigidbody>().AddForceAtPosition(new Vector3(150f, 50, 150f), new Vector3(starObj[i].transform.position.x + 200f, starObj[i].transform.position.y + 50f, starObj[i].transform.position.z - 100));
         }
     }
 
@@ -564,6 +564,9 @@ public class SantaPandaController : BaseSceneController
         for (int i = 0; i < starObj.Length; i++)
         {
             starObj[i].transform.localPosition = startPos[i];
+            // The push from GoRight is taken off too, so the stars stay where they are put.
+            starObj[i].GetComponent<Rigidbody>().velocity = Vector3.zero;
+            starObj[i].GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
         }
         bookFirstPage = false;
         bookSecondPage = false;

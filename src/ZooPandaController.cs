@@ -458,6 +458,8 @@ public class ZooPandaController : BaseSceneController
 		btnFive.SetActive (false);
 		animatorBook.SetTrigger ("start");
 		animatorHero.SetTrigger ("start");
+		// A reminder still waiting would otherwise speak after the reset.
+		StopCoroutine("PlayDay");
 		playDay = true;
 		playSound = false;
 	}

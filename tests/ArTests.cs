@@ -109,7 +109,7 @@ public class ArTests : EngineTest
             p.speechClip = Clip("ru"); p.speechClipEn = Clip("en"); p.speechClipHe = Clip("he");
             p.speechClipCZ = null; p.speechClipTR = null; p.speechClipARM = null; p.speechClipKK = null;
         });
-        foreach (var (language, clip) in new[] { ("ru", "ru"), ("he", "he"), ("cz", "en"), ("tr", "en") })
+        foreach (var (language, clip) in new[] { ("ru", "ru"), ("he", "he"), ("cs", "en"), ("tr", "en") })
         {
             I2.Loc.LocalizationManager.CurrentLanguageCode = language;
             page.OnTrackingFoundAction();

@@ -20,6 +20,7 @@ public class PandaTests : EngineTest
                 f.SetValue(p, f.Name.Replace("SoundName", "").Replace("Name", ""));
             foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(AudioClip) && Lines.Any(l => f.Name == l + "Sound")))
                 f.SetValue(p, null);
+            foreach (var star in typeof(T).GetField("starObj")?.GetValue(p) as GameObject[] ?? new GameObject[0]) star.AddComponent<Rigidbody>();
             configure?.Invoke(p);
         }, typeof(Animator), typeof(AudioSource), typeof(Salsa3D));
         voice = ComponentGetter.Instance.pandaVoice;
@@ -59,7 +60,7 @@ public class PandaTests : EngineTest
     [Fact]
     public void PandaTalksOpensItsBookAndStartsAgain()
     {
-        var page = Panda<PandaController>(p => { foreach (var star in p.starObj) star.AddComponent<Rigidbody>(); });
+        var page = Panda<PandaController>();
         Assert.True(page.sparklesSys.isPlaying);
         TalksAndHighFives(page, page.btnFive, page.GetComponent<Animator>());
         CallEvent(page, "MagicStickOn");
@@ -72,6 +73,7 @@ public class PandaTests : EngineTest
         Assert.True(page.animBook.GetBool("openBook2") && !page.animBook.GetBool("openBook1"));
         page.starObj[0].transform.localPosition = new Vector3(5, 0, 0);
         CallEvent(page, "GoRight");
+        Engine.Step();
         Assert.True(page.starObj[0].GetComponent<Rigidbody>().velocity.x > 0);
         page.GoAgain();
         Assert.False(page.mgcStick.activeSelf || page.book.activeSelf || page.btnFive.activeSelf);
@@ -110,11 +112,14 @@ public class PandaTests : EngineTest
         var page = Panda<PandaRussiaController>();
         TalksAndHighFives(page, page.btnFive, page.GetComponent<Animator>());
         page.GetComponent<Animator>().triggers.Clear();
+        CallEvent(page, "GoRight");
+        Engine.Step();
         page.GoTalk();
         Assert.Equal("about_en", voice.clip.name);
         AboutWaitsForThePage(page.GetComponent<Animator>());
         Assert.Contains("start", page.GetComponent<Animator>().triggers);
         Assert.False(page.book.activeSelf);
+        Assert.All(page.starObj, s => Assert.Equal(Vector3.zero, s.GetComponent<Rigidbody>().velocity));
     }
 
     [Fact]
@@ -160,6 +165,10 @@ public class PandaTests : EngineTest
         var page = Panda<PandaControllerSecond>(p => p.gameObject.AddComponent<RalsaroTargetScene>().colBockMaterials = new[] { new Material(Shader.Find("Cube")) });
         Assert.True(page.cubes_Hebrew.activeSelf && !page.cubes.activeSelf);
         Assert.Same(page.texWhite_He, page.cubeMat.GetTexture("_MainTex"));
+        I2.Loc.LocalizationManager.CurrentLanguageCode = "cs";
+        See(false);
+        See(true);
+        Assert.Same(page.texWhite_CZ, page.cubeMat.GetTexture("_MainTex"));
         var anim = page.GetComponent<Animator>();
         page.Vzmah();
         page.Vzmah();

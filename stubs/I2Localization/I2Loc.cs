@@ -11,7 +11,7 @@ namespace I2.Loc
     {
         static readonly Dictionary<string, string> names = new Dictionary<string, string>
         {
-            { "en", "English" }, { "ru", "Russian" }, { "he", "Hebrew" }, { "cz", "Czech" },
+            { "en", "English" }, { "ru", "Russian" }, { "he", "Hebrew" }, { "cs", "Czech" },
             { "tr", "Turkish" }, { "hy", "Armenian" }, { "kk", "Kazakh" },
         };
         static Dictionary<string, Dictionary<string, string>> terms;
