@@ -283,7 +283,9 @@ public class StegosavrController : BaseSceneController
 		if (currentGameStage == GameProcessStage.eProgressAIKick || currentGameStage == GameProcessStage.eProgressHumanKick) 
 		{
 			ArrowObj.SetActive (false);
-			ball.AddForce (direction * force);
+			// The push of one physics step is given to the velocity at once: an added force would
+			// show only after the next step, and Update would score the still ball first.
+			ball.velocity += direction * force * Time.fixedDeltaTime / ball.mass;
 			isMove = true;
 		}
 	}

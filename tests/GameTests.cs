@@ -126,6 +126,7 @@ public class GameTests : EngineTest
         Assert.True(!hockey.isBallHand && hockey.anim.triggers.Contains("kick"));
         CallEvent(hockey, "ForceToBall");
         Assert.Equal(hockey.transform, hockey.ball.transform.parent);
+        Engine.Step();
         Assert.True(hockey.ball.GetComponent<Rigidbody>().velocity.magnitude > 0);
         var goal = Scenes.Add<TriggerGoal>("Goal");
         goal.bearScript = hockey;

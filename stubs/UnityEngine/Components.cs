@@ -330,16 +330,26 @@ namespace UnityEngine
         public RigidbodyConstraints constraints;
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+        // As in Unity, a force changes the velocity only at the next physics step (after FixedUpdate).
+        Vector3 pending;
+        static readonly List<Rigidbody> pushed = new List<Rigidbody>();
         public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
         public void AddForce(Vector3 f, ForceMode mode)
         {
             switch (mode)
             {
-                case ForceMode.Force: velocity += f * Time.fixedDeltaTime / mass; break;
-                case ForceMode.Acceleration: velocity += f * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += f / mass; break;
-                default: velocity += f; break;
+                case ForceMode.Force: pending += f * Time.fixedDeltaTime / mass; break;
+                case ForceMode.Acceleration: pending += f * Time.fixedDeltaTime; break;
+                case ForceMode.Impulse: pending += f / mass; break;
+                default: pending += f; break;
             }
+            if (!pushed.Contains(this)) pushed.Add(this);
+        }
+        internal static void Simulate(bool reset = false)
+        {
+            foreach (var rb in pushed) if (rb && !rb.isKinematic && !reset) rb.velocity += rb.pending;
+            foreach (var rb in pushed) rb.pending = Vector3.zero;
+            pushed.Clear();
         }
         public void AddForceAtPosition(Vector3 f, Vector3 p, ForceMode mode = ForceMode.Force) { AddForce(f, mode); }
     }

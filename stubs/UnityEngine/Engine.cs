@@ -70,7 +70,7 @@ namespace UnityEngine
             Time.Reset(); Input.Reset(); Screen.Reset(); AudioListener.volume = 1;
             UnityEngine.Analytics.Analytics.Events.Clear(); PlayerPrefs.Reload(); Random.InitState(1); AssetBundle.UnloadAll();
             SceneManagement.SceneManager.active = new SceneManagement.Scene { name = "Main" };
-            sceneQueue.Clear(); Debug.Errors.Clear();
+            sceneQueue.Clear(); Debug.Errors.Clear(); Rigidbody.Simulate(true);
         }
 
         /// <summary>Runs frames for the given seconds of game time.</summary>
@@ -79,12 +79,13 @@ namespace UnityEngine
             for (float t = 0; t < seconds - 1e-4f; t += dt) Step(dt);
         }
 
-        /// <summary>One frame: Start, FixedUpdate, Update, coroutines, LateUpdate, OnGUI, invokes, destroys.</summary>
+        /// <summary>One frame: Start, FixedUpdate, the physics step's forces, Update, coroutines, LateUpdate, OnGUI, invokes, destroys.</summary>
         public static void Step(float dt = 1f / 30f)
         {
             Time.Advance(dt);
             ForEachLive(mb => { if (!mb.started) { mb.started = true; mb.Call("Start"); } });
             ForEachLive(mb => mb.Call("FixedUpdate"));
+            Rigidbody.Simulate();
             ForEachLive(mb => mb.Call("Update"));
             ForEachLive(mb =>
             {
