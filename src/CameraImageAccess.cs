@@ -227,7 +227,7 @@ public class CameraImageAccess : MonoBehaviour
         if (!initialized)
             return null;
 
-        // Gain of 1.5 per channel for the first pass; the white-balance pass replaces it.
+        // Gain of 1.5 per channel for the first pass; the white-balance pass multiplies it by its gains.
         Vector4 colorMod = new Vector4(1.5f, 1.5f, 1.5f, 1f);
 
         // The longer side of the page maps to the full unit; for example a 0.7 ratio scales width
@@ -343,7 +343,8 @@ public class CameraImageAccess : MonoBehaviour
         if (enableWhiteBalance)
         {
             //меняем цветовой баланс
-            colorMod = white_balance_tmp(returnTexture.GetPixels32(), returnTexture.width, returnTexture.height);
+            // The gains are measured on the boosted capture, so they apply on top of the boost.
+            colorMod = Vector4.Scale(colorMod, white_balance_tmp(returnTexture.GetPixels32(), returnTexture.width, returnTexture.height));
             rttSetUp.SetColorsMod(colorMod);
 
             tmpRt = RenderTexture.GetTemporary(1524, 1078, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);
@@ -445,6 +446,12 @@ public class CameraImageAccess : MonoBehaviour
         // The camera image is used only for its size; when there is none, a width of 1536 and the
         // aspect decide the size.
         Image tempImage = CameraDevice.Instance.GetCameraImage(Image.PIXEL_FORMAT.RGBA8888);
+        // The previous call's camera texture is no longer drawn from, so it is freed first.
+        if (outputTexture)
+        {
+            outputTexture.Release();
+            Destroy(outputTexture);
+        }
         if (tempImage != null && tempImage.Width > 0)
         {
             outputTexture = new RenderTexture(tempImage.Width, tempImage.Height, 0);

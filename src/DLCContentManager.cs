@@ -136,7 +136,7 @@ public class DLCContentManager : Singleton<DLCContentManager>
         // The prefabs name is written through the getter, so only that field changes and the
         // speech and scene names stay as they were.
         CurrentBundlesToLoad.prefabsBundleName = bundleName;
-        StartCoroutine(Singleton<DLCInitialization>.Instance.LoadBundleOnly(bundleName, string.Empty));
+        StartCoroutine(Singleton<DLCInitialization>.Instance.LoadBundleOnly(bundleName, loaderID));
     }
 
     public void DownloadBundleOnly(string bundleName, string loaderID = "")
@@ -154,7 +154,7 @@ public class DLCContentManager : Singleton<DLCContentManager>
 
         // With neither a scene nor a speech bundle, the level starts from the prefabs bundle
         // alone, using its stored hash. Otherwise the full set is passed and no hash is given.
-        if (string.IsNullOrEmpty(bundlesParametres.sceneBundleName) && string.IsNullOrEmpty(bundlesParametres.speechBundleName))
+        if (string.IsNullOrEmpty(bundlesParametres.sceneBundleName) && string.IsNullOrEmpty(CurrentBundlesToLoad.speechBundleName))
         {
             StartCoroutine(Singleton<DLCInitialization>.Instance.InitializeLevelAsync(CurrentBundlesToLoad.prefabsBundleName, currentBookID, false, SPlayerPrefs.GetString(bundlesParametres.prefabsBundleName + "hash")));
         }
@@ -240,6 +240,14 @@ public class DLCContentManager : Singleton<DLCContentManager>
     {
         byte[] myFileByteArray = File.ReadAllBytes(Path.Combine(Singleton<DLCInitialization>.Instance.cacheFolder, assetBundleName));
         AssetBundle bundle = AssetBundle.LoadFromMemory(myFileByteArray);
+
+        // A cached file that does not load is dropped with its hash, as LoadBundleInMemory does.
+        if (bundle == null)
+        {
+            SPlayerPrefs.DeleteKey(assetBundleName + "hash");
+            File.Delete(Path.Combine(Singleton<DLCInitialization>.Instance.cacheFolder, assetBundleName));
+            return null;
+        }
 
         LoadedAssetBundle loadedBundle = new LoadedAssetBundle(bundle);
         AssetBundleManager.AddBundleToLoaded(assetBundleName, loadedBundle);

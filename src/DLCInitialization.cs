@@ -50,6 +50,10 @@ public class DLCInitialization : Singleton<DLCInitialization>
 
 		yield return StartCoroutine(request);
 
+		// Offline or failed: no response, and the lookups go on with the offline table.
+		if (request.Response == null)
+			yield break;
+
 		jsonText = request.Response.DataAsText;
 		bundlesVersionController = JsonUtility.FromJson<BundlesVersions>(jsonText);
 	}
@@ -89,11 +93,13 @@ public class DLCInitialization : Singleton<DLCInitialization>
 
 	public float GetBundleVersion(string bundleName)
 	{
-		for(int i = 0; i < bundlesVersionController.bundlesInfo.Length; i++)
+		// Until the server table has arrived, or when it could not be fetched, the offline one answers.
+		BundlesVersions bundlesVC = bundlesVersionController ?? bundlesVersionControllerOffline;
+		for(int i = 0; i < bundlesVC.bundlesInfo.Length; i++)
 		{
-			if(bundlesVersionController.bundlesInfo[i].bundleName == bundleName)
+			if(bundlesVC.bundlesInfo[i].bundleName == bundleName)
 			{
-				return bundlesVersionController.bundlesInfo[i].currentVersion;
+				return bundlesVC.bundlesInfo[i].currentVersion;
 			}
 		}
 		Debug.LogWarning("[GetBundleVersion] Bundle dont exist in JSON: " + bundleName);
@@ -103,9 +109,10 @@ public class DLCInitialization : Singleton<DLCInitialization>
 
 	public bool IsBundleExistOnServer(string bundleName)
 	{
-		for(int i = 0; i < bundlesVersionController.bundlesInfo.Length; i++)
+		BundlesVersions bundlesVC = bundlesVersionController ?? bundlesVersionControllerOffline;
+		for(int i = 0; i < bundlesVC.bundlesInfo.Length; i++)
 		{
-			if(bundlesVersionController.bundlesInfo[i].bundleName == bundleName)
+			if(bundlesVC.bundlesInfo[i].bundleName == bundleName)
 			{
 				return true;
 			}
@@ -115,11 +122,12 @@ public class DLCInitialization : Singleton<DLCInitialization>
 
 	public int GetBundleSize(string bundleName)
 	{
-		for(int i = 0; i < bundlesVersionController.bundlesInfo.Length; i++)
+		BundlesVersions bundlesVC = bundlesVersionController ?? bundlesVersionControllerOffline;
+		for(int i = 0; i < bundlesVC.bundlesInfo.Length; i++)
 		{
-			if(bundlesVersionController.bundlesInfo[i].bundleName == bundleName)
+			if(bundlesVC.bundlesInfo[i].bundleName == bundleName)
 			{
-				return bundlesVersionController.bundlesInfo[i].size;
+				return bundlesVC.bundlesInfo[i].size;
 			}
 		}
 		Debug.LogWarning("[GetBundleSize] Bundle dont exist in JSON: " + bundleName);
@@ -342,10 +350,11 @@ public class DLCInitialization : Singleton<DLCInitialization>
 
 		// Resetting versions to -1 and hashes to empty makes every bundle count as not downloaded
 		// after the files are removed.
-		for(int i = 0; i < bundlesVersionController.bundlesInfo.Length; i++)
+		BundlesVersions bundlesVC = bundlesVersionController ?? bundlesVersionControllerOffline;
+		for(int i = 0; i < bundlesVC.bundlesInfo.Length; i++)
 		{
-			SPlayerPrefs.SetFloat(bundlesVersionController.bundlesInfo[i].bundleName + "version", -1);
-			SPlayerPrefs.SetString(bundlesVersionController.bundlesInfo[i].bundleName + "hash", string.Empty);
+			SPlayerPrefs.SetFloat(bundlesVC.bundlesInfo[i].bundleName + "version", -1);
+			SPlayerPrefs.SetString(bundlesVC.bundlesInfo[i].bundleName + "hash", string.Empty);
 		}
 	}
 
@@ -414,7 +423,7 @@ public class DLCInitialization : Singleton<DLCInitialization>
 		}
 		Debug.Log(string.Format("SpaceFree = {0:0.0 MB}. Downloading = {1:0.0 MB}", freeSpace, downloadingBundlesSize));
 
-		// Without a separate speech bundle the base name is empty, giving names like ".en".
+		// Without a separate speech bundle the base name is empty, and no speech bundle is counted.
 		string speechBaseName = string.Empty;
 		if(bundlesToLoad.isSpeechDifferentBundle)
 		{
@@ -438,7 +447,7 @@ public class DLCInitialization : Singleton<DLCInitialization>
 		}
 		// Bundles already downloading were counted in the loop above, so they are skipped here to
 		// avoid counting twice.
-		if(!string.IsNullOrEmpty(bundlesToLoad.speechBundleName) && 
+		if(!string.IsNullOrEmpty(speechBaseName) && 
 			!AssetBundleManager.IsBundleDownloading(localizationBundleName, string.Empty) && !AssetBundleManager.IsAssetBundleDownloaded(localizationBundleName))
 		{
 			downloadingBundlesSize += GetBundleSize(localizationBundleName);

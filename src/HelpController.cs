@@ -69,7 +69,10 @@ public class HelpController : Singleton<HelpController> {
 	
 	public void ActivateCurrentHelp()
 	{
-		switch (currentState){
+		// The state is cleared first, so the step is applied again even though it is current.
+		int state = currentState;
+		currentState = -1;
+		switch (state){
 		case 0:
 			HideHelp();
 			break;

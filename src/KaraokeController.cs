@@ -34,8 +34,9 @@ public class KaraokeController : MonoBehaviour
 	private int index1 = 0;
 	private int index2 = 1;
 
-	private bool block1;
-	private bool block2;
+	// Blocked until PlaySound starts the song and sets up the strips.
+	private bool block1 = true;
+	private bool block2 = true;
 
 	public AudioSource audioclip;
 

@@ -44,8 +44,8 @@ public class PageMarkersLostTimeHolder : MonoBehaviour {
         for (int i = 0; i < pageMarkers.Length; i++)
         {
             // Any marker other than foundedMarker is deactivated; when foundedMarker is null all
-            // of them are.
-            if (pageMarkers[i] != foundedMarker)
+            // of them are. A destroyed marker is skipped.
+            if (pageMarkers[i] && pageMarkers[i] != foundedMarker)
             {
                 pageMarkers[i].gameObject.SetActive(false);
             }

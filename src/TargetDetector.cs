@@ -263,7 +263,7 @@ public class TargetDetector: MonoBehaviour {
     /// Early in a sweep (under 0.4) this one ends the scan; later it allows one more full sweep.
     /// </summary>
     public void StopScanOnEnd() {
-        if (scanState != ScanState.LAST) {
+        if (scanState != ScanState.LAST && scanState != ScanState.OFF) {
             if (currentPos < 0.4f)
             {
                 scanState = ScanState.LAST;

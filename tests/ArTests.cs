@@ -143,6 +143,7 @@ public class ArTests : EngineTest
         Assert.False(Shown("Help"));
         help.SetHelpState(true);
         help.ShowSecondStep();
+        GameObject.Find("HelpHoldPageStraight").SetActive(false);
         help.ActivateCurrentHelp();
         Assert.True(Shown("HelpHoldPageStraight"));
     }
@@ -214,14 +215,17 @@ public class ArTests : EngineTest
         Assert.Equal(new Vector4(1.5f, 1.5f, 1.5f, 1f), rtt.GetVector("_ColorsMod"));
         Assert.False(capture.gameObject.activeSelf);
 
-        // White balance scales the brightest sample of the capture to white.
+        // White balance scales the brightest sample of the boosted capture to white, on top of the boost.
         capture.enableWhiteBalance = true;
         capture.GetTargetTexture(page, new Vector2(0.21f, 0.297f));
         Color32 seen = capture.GetComponent<Camera>().backgroundColor;
-        Assert.Equal(255f / seen.b, rtt.GetVector("_ColorsMod").z, 3);
+        Assert.Equal(1.5f * 255f / seen.b, rtt.GetVector("_ColorsMod").z, 3);
 
         Assert.Equal(400, capture.GetTargetTextureSecondSolution(page, new Vector2(0.21f, 0.297f), 1.6f).height);
+        var cameraImage = capture.outputTexture;
         Assert.Equal(905, capture.GetTargetTextureSecondSolution(page, new Vector2(0.21f, 0.297f), 0.5f).height);
+        Engine.Step();
+        Assert.True(!cameraImage && capture.outputTexture);
 
         var pixels = new[] { new Color32(120, 100, 80, 255), new Color32(80, 100, 120, 255) };
         capture.contrastFilter(pixels, 2, 1, 50);

@@ -78,6 +78,26 @@ public class DlcTests : EngineTest
         Assert.True(Shown("SpaceError"));
         Engine.Run(0.2f);
         Assert.False(Shown("SpaceError"));
+        // A speech bundle named after the prefabs is counted too.
+        dlc.bundlesVersionController.bundlesInfo[0].size = 2;
+        dlc.bundlesVersionController.bundlesInfo[1].size = int.MaxValue;
+        Assert.False(dlc.IsEnoughSpaceForBundle(new BundlesToLoadParametres { prefabsBundleName = "panda", isSpeechDifferentBundle = true }));
+    }
+
+    [Fact]
+    public void WithoutTheServerTableTheOfflineOneAnswers()
+    {
+        File.Delete(Path.Combine(server, "Bundles/1/BundlesInfo/bundles_version.json"));
+        SceneManager.LoadScene("Menu");
+        Engine.Run(1f);
+        Environment.SetEnvironmentVariable("CONTENT_SERVER", null);
+        Assert.Empty(Debug.Errors);
+        Assert.Null(DLCInitialization.Instance.bundlesVersionController);
+        Assert.True(DLCInitialization.Instance.IsBundleExistOnServer("panda_speech.ru"));
+        Download();
+        Click("StartButton");
+        RunUntil(() => SceneManager.GetActiveScene().name == Scenes.FreeBookID);
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]
@@ -139,6 +159,11 @@ public class DlcTests : EngineTest
         Assert.True(Shown("PandaPage"));
         Assert.True(DLCContentManager.Instance.IsBundleLoadedInMemory("panda_speech.ru"));
         Assert.True(DLCContentManager.Instance.IsBundleLoadedInMemory("panda"));
+
+        // Without a speech name of its own the book's speech bundle is named after its prefabs.
+        AssetBundleManager.UnloadAssetBundle("panda_speech.ru");
+        DLCContentManager.Instance.LoadDownloadedScene(new BundlesToLoadParametres { prefabsBundleName = "panda", isSpeechDifferentBundle = true }, Scenes.FreeBookID);
+        RunUntil(() => DLCContentManager.Instance.IsBundleLoadedInMemory("panda_speech.ru"), 3f);
     }
 
     [Fact]
@@ -179,6 +204,9 @@ public class DlcTests : EngineTest
         File.WriteAllText(cached, "not a bundle");
         manager.StartCoroutine(manager.LoadBundleInMemory("panda_speech.en"));
         Assert.False(File.Exists(cached) || SPlayerPrefs.HasKey("panda_speech.enhash"));
+        File.WriteAllText(cached, "not a bundle");
+        Assert.Null(manager.LoadGameObject<AudioClip>("panda_speech.en", "tell_en"));
+        Assert.False(File.Exists(cached));
 
         GameObject prefab = null;
         manager.StartCoroutine(manager.LoadGameObjectAsync("panda", "panda", go => prefab = go));

@@ -17,11 +17,13 @@ public class NarrationTests : EngineTest
         var getter = PageScene.Shared();
         var karaoke = PageScene.Build<KaraokeController>(k =>
         {
-            k.strParametres = new[] { Line("one", 0.5f, 1f), Line("two", 1f, 1f), Line("three", 2f, 1f), Line("four", 3f, 1f) };
+            k.strParametres = new[] { Line("one", 0f, 1f), Line("two", 1f, 1f), Line("three", 2f, 1f), Line("four", 3f, 1f) };
             k.audioclip.clip = Clip("song", 10f);
             k.audioclip.playOnAwake = false;
         });
-        Engine.Step();
+        // Nothing sweeps before the song is started, even a line that starts at once.
+        Engine.Run(0.2f);
+        Assert.Empty(Debug.Errors);
         karaoke.PlaySound();
         var strip = getter.text1;
         Assert.True(karaoke.audioclip.isPlaying && karaoke.imgBtn.sprite == karaoke.sprPause);
