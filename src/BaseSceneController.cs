@@ -33,7 +33,7 @@ public class BaseSceneController : MonoBehaviour
 			UIObjectRect.SetParent(Singleton<ComponentGetter>.Instance.panelMain);
 			UIObjectRect.localScale = new Vector3(1f,1f,1f);
 			UIObjectRect.localPosition = new Vector3(0f,0f,0f);
-			UIObjectRect.localRotation = new Quaternion(0f,0f,0f,0f);
+			UIObjectRect.localRotation = Quaternion.identity;
             UIObjectRect.sizeDelta = new Vector2(0f, 0f);
 			if(!UIObject)
 			{

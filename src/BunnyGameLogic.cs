@@ -116,10 +116,10 @@ public class BunnyGameLogic : MonoBehaviour
 		stickController.enabled = false;
 		string plural;
 		// Russian plural forms: 1 and 21 take "морковку"; 2, 3 and 4 take "морковки"; 0, 5 and 11
-		// take "морковок".
-		if (curentItemValue%10 == 1 && curentItemValue != 11)
+		// to 14 take "морковок".
+		if (curentItemValue%10 == 1 && curentItemValue%100 != 11)
 			plural = " морковку";
-		else if (curentItemValue%10 == 2 || curentItemValue%10 == 3 || curentItemValue%10 == 4)
+		else if ((curentItemValue%10 == 2 || curentItemValue%10 == 3 || curentItemValue%10 == 4) && (curentItemValue%100 < 12 || curentItemValue%100 > 14))
 			plural = " морковки";
 		else
 			plural = " морковок";

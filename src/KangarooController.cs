@@ -146,7 +146,7 @@ public class KangarooController : BaseSceneController
 		{	
 			// Translate moves along local Z while the check reads local X, so the object's
 			// rotation must map one onto the other.
-			if (objJump.transform.localPosition.x < endPos) {
+			if (objJump.transform.localPosition.x > endPos) {
 				objJump.transform.Translate (new Vector3 (0, 0, -Time.deltaTime * speed));
 			} 
 			else 
@@ -160,7 +160,7 @@ public class KangarooController : BaseSceneController
 
 		///////////обратные блоки
 		if (isRunReverse) {
-			if (objJump.transform.localPosition.x > startPos) {
+			if (objJump.transform.localPosition.x < startPos) {
 				// The return is ten times faster than the forward roll.
 				objJump.transform.Translate (new Vector3 (0, 0, Time.deltaTime * speed * 10));
 			} else {
@@ -226,6 +226,8 @@ public class KangarooController : BaseSceneController
 		AnimatedStop ();
 		speed = speedCache;
 		StopAllCoroutines ();
+		// A Generate cut off here must not restart when the page is found again.
+		generate = false;
 	}
 
 	/// <summary>

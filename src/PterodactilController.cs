@@ -80,8 +80,7 @@ public class PterodactilController : BaseSceneController {
 		}
 
 		positionCloud = new Vector3 (Random.Range (-6f, 6f), Random.Range (8f, 15f), 50f);
-		// An all-zero quaternion is passed as the rotation here.
-		cloudObj = (GameObject)Instantiate (cloudPrafab, positionCloud, new Quaternion (0f, 0f, 0f, 0f));
+		cloudObj = (GameObject)Instantiate (cloudPrafab, positionCloud, Quaternion.identity);
 		isGo = true;
 	}
 }

@@ -1,26 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 
-public class TankAnimation : MonoBehaviour
-{
-    void Start()
-    {
-    }
-
-    void Update()
-    {
-    }
-
-    public void Boom()
-    {
-        ParticleSystem[] particlesArray = GetComponentsInChildren<ParticleSystem>(true);
-        for (int i = 0; i < particlesArray.Length; i++)
-        {
-            particlesArray[i].Play();
-        }
-    }
-}
-
 /// <summary>
 /// Tank page: turret turns while a side button is held, and firing locks turning until the Fire
 /// animation is nearly finished.

@@ -274,6 +274,8 @@ public class TriceratopsController : BaseSceneController {
 		AnimatedStop ();
 
 		StopAllCoroutines ();
+		// A spawn pause cut off here must not restart when the page is found again.
+		generate = false;
 
 		if (speechClip) 
 		{

@@ -81,7 +81,7 @@ public class ArenaTests : EngineTest
         CrossPlatformInputManager.SetAxis("Vertical", 1f);
         CrossPlatformInputManager.SetAxis("Horizontal", 1f);
         Engine.Step();
-        Assert.Equal(1f, bunny.objectToMoveTransform.localPosition.z, 3);
+        Assert.Equal(1f / 30f, bunny.objectToMoveTransform.localPosition.z, 4);
         Assert.Equal(3.5f, bunny.objectToMoveTransform.localEulerAngles.y, 2);
         Assert.Equal(0.7071f, bunny.rabbit_Animator.GetFloat("Forward"), 3);
         CrossPlatformInputManager.SetAxis("Vertical", 0f);

@@ -154,6 +154,15 @@ public class GameTests : EngineTest
         Assert.True(kangaroo.btnStop.activeSelf && !kangaroo.btnStart.activeSelf && !kangaroo.shadowObj.activeSelf);
         Engine.Run(1.1f);
         Assert.True(kangaroo.btnColor.All(b => b.activeSelf) && kangaroo.anim.triggers.Contains("rotate"));
+        // The block rolls from the start towards the end (its local z along the page's -x), and back from a Stop.
+        kangaroo.objJump.transform.localEulerAngles = new Vector3(0, 90, 0);
+        Engine.Run(0.5f);
+        float x = kangaroo.objJump.transform.localPosition.x;
+        Assert.True(x < kangaroo.startPos);
+        Touch(kangaroo, "Stop");
+        Engine.Step();
+        Assert.True(kangaroo.objJump.transform.localPosition.x > x);
+        Engine.Run(1.2f);
         var colour = kangaroo.meshMat.material.color;
         var right = colour == Color.red ? "ButtonRed" : colour == Color.blue ? "ButtonBlue" : "ButtonGreen";
         var wrong = right == "ButtonRed" ? "ButtonBlue" : "ButtonRed";

@@ -178,6 +178,7 @@ public class ShowTests : EngineTest
         var cloud = ptero.cloudObj;
         Assert.Equal("Cloud(Clone)", cloud.name);
         Assert.InRange(cloud.transform.localPosition.z, 40f, 50f);
+        Assert.Empty(Debug.Errors);
         Engine.Run(0.5f);
         Assert.True(cloud.transform.localPosition.z < 50f);
         Engine.Run(0.6f);

@@ -86,7 +86,7 @@ namespace GreenHills
             // Only forward input moves the object; backward input turns without moving.
             if (m_MoveDir.z > 0)
             {
-                objectToMoveTransform.Translate(new Vector3(0, 0, speed));
+                objectToMoveTransform.Translate(new Vector3(0, 0, speed * Time.deltaTime));
 
             }
             // Euler x lies in 0–360, so a tilt of -10 degrees reads as 350.

@@ -17,7 +17,12 @@ namespace UnityEngine
 
         internal override void Copied() { parentT = null; children = new List<Transform>(); }
 
-        public Quaternion localRotation { get { return localRot; } set { localRot = value.Normalized(); } }
+        public Quaternion localRotation
+        {
+            get { return localRot; }
+            // Unity reports a zero quaternion as invalid; here it is then read as no rotation.
+            set { if (Quaternion.Dot(value, value) < 1e-10f) Debug.LogError("Quaternion To Matrix conversion failed because input Quaternion is invalid " + value); localRot = value.Normalized(); }
+        }
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount { get { return children.Count; } }
