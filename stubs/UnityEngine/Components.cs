@@ -345,10 +345,9 @@ namespace UnityEngine
             }
             if (!pushed.Contains(this)) pushed.Add(this);
         }
-        internal static void Simulate(bool reset = false)
+        internal static void Simulate()
         {
-            foreach (var rb in pushed) if (rb && !rb.isKinematic && !reset) rb.velocity += rb.pending;
-            foreach (var rb in pushed) rb.pending = Vector3.zero;
+            foreach (var rb in pushed) { if (rb && !rb.isKinematic) rb.velocity += rb.pending; rb.pending = Vector3.zero; }
             pushed.Clear();
         }
         public void AddForceAtPosition(Vector3 f, Vector3 p, ForceMode mode = ForceMode.Force) { AddForce(f, mode); }

@@ -70,7 +70,7 @@ namespace UnityEngine
             Time.Reset(); Input.Reset(); Screen.Reset(); AudioListener.volume = 1;
             UnityEngine.Analytics.Analytics.Events.Clear(); PlayerPrefs.Reload(); Random.InitState(1); AssetBundle.UnloadAll();
             SceneManagement.SceneManager.active = new SceneManagement.Scene { name = "Main" };
-            sceneQueue.Clear(); Debug.Errors.Clear(); Rigidbody.Simulate(true);
+            sceneQueue.Clear(); Debug.Errors.Clear();
         }
 
         /// <summary>Runs frames for the given seconds of game time.</summary>
