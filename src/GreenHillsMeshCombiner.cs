@@ -52,7 +52,7 @@ public class GreenHillsMeshCombiner : MonoBehaviour
             // originals were.
             group.position = Vector3.zero;
             group.localScale = Vector3.one;
-            group.rotation = new Quaternion();
+            group.rotation = Quaternion.identity;
 
             // The collider is added after combining so it picks up the merged mesh.
             group.gameObject.AddComponent<MeshCollider>();

@@ -133,6 +133,7 @@ public class ArenaTests : EngineTest
         hills.AddComponent<GreenHillsMeshCombiner>().groups = new System.Collections.Generic.List<Transform> { group.transform };
         hills.SetActive(true);
         Engine.Step();
+        Assert.Empty(Debug.Errors);
         var mesh = group.GetComponent<MeshFilter>().mesh;
         Assert.Equal(6, mesh.vertexCount);
         Assert.Equal(new Vector3(11, 0, 0), mesh.vertices[4]);
