@@ -324,11 +324,11 @@ public class BooksManager :Singleton<BooksManager>  {
 			if(currentBookInfo.bookID == "mb_coloring_FreePage" &&
 			   Singleton<BooksCollection>.Instance.CountActivatedItems() == 0)
 			{
-				string xz = "First Start Free";
+				string firstStartEventType = "First Start Free";
 				
 				eventValuesDict = new Dictionary<string, object>();
 				eventValuesDict.Add("Book Name", currentBookInfo.bookID);
-				Analytics.CustomEvent(xz, eventValuesDict);
+				Analytics.CustomEvent(firstStartEventType, eventValuesDict);
 			}
 			
 			

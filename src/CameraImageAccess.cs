@@ -171,12 +171,12 @@ public class CameraImageAccess : MonoBehaviour
     /// returns per-channel gains that scale that sample to white. A brightest sample of
     /// (200,255,170) gives (1.275, 1, 1.5).
     /// </summary>
-    private Vector4 white_balance_tmp(Color32[] pixels, int width, int height)
+    private Vector4 WhiteBalanceGains(Color32[] pixels, int width, int height)
     {
-        int aferIntensity = 4;
+        int sampleStep = 4;
 
-        int regularWidth = width / aferIntensity;
-        int regularHeight = height / aferIntensity;
+        int regularWidth = width / sampleStep;
+        int regularHeight = height / sampleStep;
 
         // Starting at 1 keeps the divisions below nonzero if no sample is brighter than 0. A
         // chosen sample that has a zero channel still divides by zero and gives infinity.
@@ -208,12 +208,12 @@ public class CameraImageAccess : MonoBehaviour
                     b_max = b;
                 }
 
-                posCurrent += aferIntensity;
+                posCurrent += sampleStep;
             }
 
             // Skips the three unsampled rows; together with the column stride that makes a full
             // row of width pixels.
-            posCurrent += width * (aferIntensity - 1);
+            posCurrent += width * (sampleStep - 1);
         }
         return new Vector4(255f / r_max, 255f / g_max, 255f / b_max, 1); 
     }
@@ -344,7 +344,7 @@ public class CameraImageAccess : MonoBehaviour
         {
             //меняем цветовой баланс
             // The gains are measured on the boosted capture, so they apply on top of the boost.
-            colorMod = Vector4.Scale(colorMod, white_balance_tmp(returnTexture.GetPixels32(), returnTexture.width, returnTexture.height));
+            colorMod = Vector4.Scale(colorMod, WhiteBalanceGains(returnTexture.GetPixels32(), returnTexture.width, returnTexture.height));
             rttSetUp.SetColorsMod(colorMod);
 
             tmpRt = RenderTexture.GetTemporary(1524, 1078, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);

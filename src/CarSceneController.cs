@@ -86,10 +86,10 @@ public class CarSceneController : BaseSceneController
     /// <summary>
     /// Sets two objects' active state in one call, used to swap a pair of mode buttons.
     /// </summary>
-    private void FuncActivate(GameObject a, bool bool_a, GameObject b, bool b_bool)
+    private void FuncActivate(GameObject a, bool aActive, GameObject b, bool bActive)
     {
-        a.SetActive(bool_a);
-        b.SetActive(b_bool);
+        a.SetActive(aActive);
+        b.SetActive(bActive);
     }
 
     public void SetIceMode()

@@ -316,10 +316,10 @@ public class KangarooController : BaseSceneController
 
 	}
 
-	public void ButtonControl(bool a)
+	public void ButtonControl(bool enable)
 	{
 		for (int i = 0; i < btnColor.Length; i++) {
-			btnColor [i].SetActive (a);
+			btnColor [i].SetActive (enable);
 		}
 	}
 

@@ -187,11 +187,11 @@ public class StegosavrController : BaseSceneController
 
 		// The last character of the translated name is removed; an empty translation would make
 		// Remove throw.
-		string strr = gameInfoStr.Remove(gameInfoStr.Length - 1, 1);
+		string playerName = gameInfoStr.Remove(gameInfoStr.Length - 1, 1);
 
 
 		// Example: round 2 of 6/2 shows "2/3" followed by the round label.
-		gameInfo.text = currentRoundNumber.ToString() + "/" + (roundCount / 2) + " " + I2.Loc.LocalizationManager.GetTranslation("txt_dino_round") + "\n" + I2.Loc.LocalizationManager.GetTranslation("txt_dino_hit") + " " + strr; 
+		gameInfo.text = currentRoundNumber.ToString() + "/" + (roundCount / 2) + " " + I2.Loc.LocalizationManager.GetTranslation("txt_dino_round") + "\n" + I2.Loc.LocalizationManager.GetTranslation("txt_dino_hit") + " " + playerName; 
 	}
 
 

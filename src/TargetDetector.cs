@@ -85,12 +85,12 @@ public class TargetDetector: MonoBehaviour {
     /// a corner counts for only one of its two edges. Near-horizontal edges are skipped.
     /// </summary>
     private bool IntersectWithLine(Vector2 one, Vector2 two, float y, ref float xout) {
-		float t = one.y - two.y;
-		if (Mathf.Abs(t) > 0.0001f) {
-			float x = (one.y - y) / t;
-			if (x >= 0f && x < 1f)
+		float dy = one.y - two.y;
+		if (Mathf.Abs(dy) > 0.0001f) {
+			float t = (one.y - y) / dy;
+			if (t >= 0f && t < 1f)
 			{
-				xout = one.x - x * (one.x - two.x);
+				xout = one.x - t * (one.x - two.x);
 				return true;
 			}
 		}

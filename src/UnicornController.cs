@@ -7,7 +7,7 @@ public class UnicornController : BaseSceneController
 {
 	private Animator anim;
 
-	private int num;
+	private int kickSide;
 
 	public GameObject[] particleStar;
 
@@ -57,12 +57,12 @@ public class UnicornController : BaseSceneController
 
 	public void Kick()
 	{
-		// The upper bound is exclusive for ints, so num is 0 or 1, an even choice between the two
+		// The upper bound is exclusive for ints, so kickSide is 0 or 1, an even choice between the two
 		// kicks.
-		num = Random.Range(0, 2);
+		kickSide = Random.Range(0, 2);
 		audioSource.clip = audioClip[0];
 
-		if (num == 0)
+		if (kickSide == 0)
 		{
 			anim.SetTrigger("leftKop");
 		}

@@ -31,7 +31,7 @@ public class buterflyController : BaseSceneController
     /// True while the interactive sequence runs; it stops a second tap from starting an overlapping
     /// coroutine.
     /// </summary>
-    private bool flagInt;
+    private bool isInteractivePlaying;
 
     public GameObject btnInteractive;
     public GameObject btnCancel;
@@ -54,7 +54,7 @@ public class buterflyController : BaseSceneController
 
         // Losing the card aborts the narration sequence and resets to animated mode, so finding
         // the card again starts cleanly.
-        flagInt = false;
+        isInteractivePlaying = false;
         StopAllCoroutines();
 
         animScene.SetActive(true);
@@ -68,7 +68,7 @@ public class buterflyController : BaseSceneController
     /// Runs the three stages in order. Each wait is the clip length plus two seconds, so a 5 s clip
     /// holds that stage for 7 s before the particle burst.
     /// </summary>
-    IEnumerator func()
+    IEnumerator PlayStages()
     {
         // Any language not listed falls back to the English clip when that slot is assigned,
         // otherwise to the Russian one.
@@ -155,13 +155,13 @@ public class buterflyController : BaseSceneController
         boom.GetComponent<ParticleSystem>().Stop();
 
         // Clearing the flag lets the Interactive button start the whole sequence again.
-        flagInt = false;
+        isInteractivePlaying = false;
 
     }
 
     public void Interactive()
     {
-        if (!flagInt)
+        if (!isInteractivePlaying)
         {
             intScene.SetActive(true);
             animScene.SetActive(false);
@@ -170,9 +170,9 @@ public class buterflyController : BaseSceneController
             gus.SetActive(true);
             kokon.SetActive(false);
             baboch.SetActive(false);
-            flagInt = true;
+            isInteractivePlaying = true;
 
-            StartCoroutine(func());
+            StartCoroutine(PlayStages());
 
             // Stops the page narration and hides its button so the two speech tracks never
             // overlap.
@@ -191,7 +191,7 @@ public class buterflyController : BaseSceneController
 
         intScene.SetActive(false);
         animScene.SetActive(true);
-        flagInt = false;
+        isInteractivePlaying = false;
         // Stopping the coroutine mid-stage leaves the audio source and stage objects as they were;
         // Interactive resets them on the next start.
         StopAllCoroutines();
@@ -205,7 +205,7 @@ public class buterflyController : BaseSceneController
 
         // Shows the speech button again once the last stage clip has finished, in any language,
         // while the interactive run is still on screen (a lost page leaves it).
-        if(intScene.activeSelf && baboch.activeSelf && !flagInt)
+        if(intScene.activeSelf && baboch.activeSelf && !isInteractivePlaying)
         {
             if (!audioSource.isPlaying)
             {
