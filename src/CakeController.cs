@@ -54,7 +54,7 @@ public class CakeController : BaseSceneController
 			}));
 			Debug.Log("Loading complete");
 			// Hides the speech button when no clip came back, so it never plays a missing clip.
-			if ((bool)speechClip)
+			if (speechClip)
 			{
 				SoundController.Instance.speechSound = speechClip;
 				SoundController.Instance.speechButton.SetActive(true);

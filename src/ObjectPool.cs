@@ -16,7 +16,7 @@ public class ObjectPool : MonoBehaviour
         pooledObjects = new List<GameObject>();
         for (int i = 0; i < pooledAmount; i++)
         {
-            GameObject obj = (GameObject)Instantiate(pooledObject);
+            GameObject obj = Instantiate(pooledObject);
             obj.SetActive(false);
             pooledObjects.Add(obj);
         }
@@ -32,7 +32,7 @@ public class ObjectPool : MonoBehaviour
         {
             if (pooledObjects[i] == null)
             {
-                GameObject obj = (GameObject)Instantiate(pooledObject);
+                GameObject obj = Instantiate(pooledObject);
                 obj.SetActive(false);
                 pooledObjects[i] = obj;
                 return pooledObjects[i];
@@ -47,7 +47,7 @@ public class ObjectPool : MonoBehaviour
         if (willGrow)
         {
             // Grown objects are returned active, unlike pooled ones.
-            GameObject obj = (GameObject)Instantiate(pooledObject);
+            GameObject obj = Instantiate(pooledObject);
             pooledObjects.Add(obj);
             return obj;
         }

@@ -80,7 +80,7 @@ public class PterodactilController : BaseSceneController {
 		}
 
 		positionCloud = new Vector3 (Random.Range (-6f, 6f), Random.Range (8f, 15f), 50f);
-		cloudObj = (GameObject)Instantiate (cloudPrafab, positionCloud, Quaternion.identity);
+		cloudObj = Instantiate (cloudPrafab, positionCloud, Quaternion.identity);
 		isGo = true;
 	}
 }

@@ -137,7 +137,7 @@ public class StegosavrController : BaseSceneController
 			// degrees.
 			angle = angle / 3;
 
-			radian = angle * ((float)(System.Math.PI / 180));
+			radian = angle * Mathf.Deg2Rad;
 			// z is fixed at zDir and x is tan(angle) times zDir, so at 20 degrees direction is
 			// about (0.18, 0, 0.5).
 			direction = new Vector3 (Mathf.Tan (radian) * zDir, 0, zDir);
