@@ -102,8 +102,6 @@ public class CameraImageAccess : MonoBehaviour
     {
         int[] remapping = new int[256];
 
-        int preIntensity = contrast;
-
         //дефолтная яркость
         int posCurrent = 0;
         float avg = 0;
@@ -128,7 +126,7 @@ public class CameraImageAccess : MonoBehaviour
         // A zero width or height divides by zero here, which gives NaN.
         avg = avg / (width * height);
 
-        double contrastFactor = (1.0 + preIntensity / 100.0);
+        double contrastFactor = (1.0 + contrast / 100.0);
     
         for (int i = 0; i <= 255; i++)
         {
@@ -439,8 +437,7 @@ public class CameraImageAccess : MonoBehaviour
             deviceScreenMatrix.SetRow(3, new Vector4(0f, 0f, 0f, 1f));
         }
 
-        Transform modelTransform = targetTransform;
-        Matrix4x4 modelMatrix = modelTransform.localToWorldMatrix;
+        Matrix4x4 modelMatrix = targetTransform.localToWorldMatrix;
         Matrix4x4 cameraMatrix = Camera.main.worldToCameraMatrix;
         var combined = omegaMatrix * deviceScreenMatrix * projMatrix * cameraMatrix * modelMatrix * alphaMatrix;
         // The camera image is used only for its size; when there is none, a width of 1536 and the

@@ -137,8 +137,7 @@ public class DLCInitialization : Singleton<DLCInitialization>
 
 	public bool IsVersionLoadedAndCorrected(string bundleName)
 	{
-		bool isBundleLoaded = false;
-		isBundleLoaded = IsBundleCached(bundleName);
+		bool isBundleLoaded = IsBundleCached(bundleName);
 
 		if(!isBundleLoaded)
 		{

@@ -93,9 +93,7 @@ public class FBscript : MonoBehaviour {
 	
 	private void PostScreenshot()
 	{
-		byte[] screenshot = new byte[]{};
-		string filename = "Magic Book";
-		screenshot = PhotoController.textureScreenShot.EncodeToPNG();
+		byte[] screenshot = PhotoController.textureScreenShot.EncodeToPNG();
 		SA_Singleton<SPFacebook>.Instance.PostImage(string.Empty, PhotoController.textureScreenShot);
 	}
 	
