@@ -75,8 +75,6 @@ namespace UnityEngine
             if (t) { t.position = position; t.rotation = rotation; }
             return (T)r;
         }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate<Object>(original, position, rotation); }
-        public static Object Instantiate(Object original) { return Clone(original, null, false); }
 
         static Object Clone(Object original, Transform parent, bool worldStays)
         {
