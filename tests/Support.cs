@@ -74,16 +74,6 @@ public abstract class EngineTest : IDisposable
     }
 
     protected static void SpeechBundle(params string[] clips) { PageScene.SpeechBundle(clips); }
-
-    protected static object Private(object target, string field)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (f != null) return f.GetValue(target);
-        }
-        throw new MissingFieldException(field);
-    }
 }
 
 /// <summary>
